@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+namespace PriroRio
+{
+	/// <summary>
+	/// Each entry is written as
+	/// &lt;item&gt;&lt;key&gt;…&lt;/key&gt;&lt;value&gt;…&lt;/value&gt;&lt;/item&gt; under the root
+	/// element, and ReadXml expects the same shape.
+	/// </summary>
+	[XmlRoot("dictionary")]
+	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
+	{
+		public XmlSchema GetSchema()
+		{
+			return null;
+		}
+		public void ReadXml(XmlReader reader)
+		{
+			try
+			{
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(TKey));
+				XmlSerializer xmlSerializer2 = new XmlSerializer(typeof(TValue));
+				// The flag must be read before Read() moves past the start tag, because an empty
+				// <dictionary/> has no end element to consume.
+				bool isEmptyElement = reader.IsEmptyElement;
+				reader.Read();
+				if (isEmptyElement)
+				{
+					return;
+				}
+				while (reader.NodeType != XmlNodeType.EndElement)
+				{
+					reader.ReadStartElement("item");
+					reader.ReadStartElement("key");
+					TKey tkey = (TKey)((object)xmlSerializer.Deserialize(reader));
+					reader.ReadEndElement();
+					reader.ReadStartElement("value");
+					TValue tvalue = (TValue)((object)xmlSerializer2.Deserialize(reader));
+					reader.ReadEndElement();
+					// A duplicate key throws here and lands in the catch, so entries read before
+					// it stay in the dictionary.
+					base.Add(tkey, tvalue);
+					reader.ReadEndElement();
+					// This skips whitespace so the loop test sees either the next item or the
+					// closing tag.
+					reader.MoveToContent();
+				}
+				reader.ReadEndElement();
+			}
+			catch (Exception ex)
+			{
+				Debug.WriteLine(ex.ToString());
+			}
+		}
+		public void WriteXml(XmlWriter writer)
+		{
+			try
+			{
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(TKey));
+				XmlSerializer xmlSerializer2 = new XmlSerializer(typeof(TValue));
+				foreach (TKey tkey in base.Keys)
+				{
+					writer.WriteStartElement("item");
+					writer.WriteStartElement("key");
+					xmlSerializer.Serialize(writer, tkey);
+					writer.WriteEndElement();
+					writer.WriteStartElement("value");
+					TValue tvalue = base[tkey];
+					xmlSerializer2.Serialize(writer, tvalue);
+					writer.WriteEndElement();
+					writer.WriteEndElement();
+				}
+			}
+			catch (Exception ex)
+			{
+				Debug.WriteLine(ex.ToString());
+			}
+		}
+	}
+}
