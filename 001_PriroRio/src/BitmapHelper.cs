@@ -81,7 +81,7 @@ namespace PriroRio
                                                             rctArea.Size.Width / strStringList.Length,
                                                             (float)rctArea.Size.Height);
 
-                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.EventInformation,
+                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                   intEventGroup,
                                                                                   "Drawing string '" + strStringList[stringCounter] + "' to rectangle " + rctDrawArea.ToString()));
 
@@ -113,7 +113,7 @@ namespace PriroRio
                                                             (float)rctArea.Size.Height);
                     RectangleF rctDrawAreaLocal = new RectangleF(new PointF(0.0f, 0.0f), rctDrawArea.Size);
 
-                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.EventInformation,
+                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                   intEventGroup,
                                                                                   "Drawing rotatet (180°) string '" + strStringList[stringCounter] + "' to rectangle " + rctDrawArea.ToString()));
                     // The origin moves to the lower right corner of the area, and the turn by 180

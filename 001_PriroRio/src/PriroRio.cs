@@ -9,7 +9,7 @@ using System.IO;
 using System.Reflection;
 using System.Diagnostics;
 using System.Resources;
-using MaintenanceModul;
+using Maintenance;
 
 namespace PriroRio
 {

@@ -404,7 +404,7 @@ namespace SolraRoMatrixProvider
 			try
 			{
 				dvmReturn.FirmwareSettings = (FirmwareSettings)XMLSerializer.loadObject(strProjectFilePath, typeof(FirmwareSettings), null);
-				EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded project file."));
+				EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded project file."));
 				// The loader builds file paths by joining this string with plain file names, so
 				// the trailing separator is needed.
 				string strDirectory = Path.GetDirectoryName(strProjectFilePath) + '\\';
@@ -436,12 +436,12 @@ namespace SolraRoMatrixProvider
 				}
 				else
 				{
-					EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Warning, 0, "No appropriate energy meter found"));
+					EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.WARNING, 0, "No appropriate energy meter found"));
 				}
 			}
 			catch (Exception ex)
 			{
-				EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Exception, 0, ex.ToString()));
+				EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR, 0, ex.ToString()));
 			}
 			return dvmReturn;
 		}
@@ -465,19 +465,19 @@ namespace SolraRoMatrixProvider
                 blnReturn = XMLSerializer.saveObject(strFilePath, dvmDevice, dvmDevice.GetType(), Page.getAvailablePageTypes());
                 if (blnReturn)
                 {
-                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Successfully saved matrix to file: " + strFilePath));
+                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Successfully saved matrix to file: " + strFilePath));
                 }
                 else
                 {
                     // The serializer reported failure without throwing, so its own error text is
                     // the only detail available.
                     s_LastError = XMLSerializer.LastErrorStatic();
-                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Exception, 0, "Failed to save matrix to file: " + strFilePath));
+                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR, 0, "Failed to save matrix to file: " + strFilePath));
                 }
             }
             catch (Exception ex)
             {
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Exception, 0, ex.ToString()));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR, 0, ex.ToString()));
                 // On an exception this takes the serializer's last error, which may be empty or
                 // belong to an earlier call. The exception text itself only goes to the event log.
                 s_LastError = XMLSerializer.LastErrorStatic();

@@ -44,32 +44,32 @@ namespace SolraRoMatrixProvider
                 // units and text lists are in the same file...
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileUnit, _dcyTextUnit, "\nconst unsigned char ", "=", ' ', ";", " [],", @"""", @"\0");
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileUnit, _dcyTextUnit, "\nconst textlisten_typ ", "=", ' ', ";", " [],", @"\0");
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded units."));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded units."));
 
                 // now go for texts - and if any text info is missing, load it here as well.
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileText, _dcyTextUnit, "\nconst unsigned char ", "[", '"', @"\", " [],", null);
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileText, _dcyTextUnit, "\nconst textlisten_typ ", "=", '{', "}", " ", @"\0");
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded texts."));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded texts."));
 
                 // now go for definitions.
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileDefinition, _dcyDefines, "#define ", " ", ' ', "/\n", " ", null);
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded definitions."));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded definitions."));
 
                 // now go for matrix structure...
                 matrix = getMatrixStructure(strBaseDirectory, fwsFirmwareSettings, '{', '}', '{', '}', '{', '}', " &", null);
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded matrix identifiers."));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded matrix identifiers."));
 
                 // now page instances.
                 var dctPageInstances = getPageInstance(strBaseDirectory, fwsFirmwareSettings, "\nconst ", ' ', '=', ';', " ", null);
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Loaded page instances."));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded page instances."));
 
                 // now create page instances according to key-value pairs...
                 lstReturn = createMatrix(matrix, dctPageInstances, fwsFirmwareSettings, ref intMaxColumns, ref intRows);
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Info, 0, "Successfully matched types to matrix identifiers for device: " + fwsFirmwareSettings.DeviceName + " [" + fwsFirmwareSettings.FirmwareVersionString + "]"));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Successfully matched types to matrix identifiers for device: " + fwsFirmwareSettings.DeviceName + " [" + fwsFirmwareSettings.FirmwareVersionString + "]"));
             }
             catch (Exception ex)
             {
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.Exception, 0, ex.ToString()));
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR, 0, ex.ToString()));
             }
 
             return lstReturn;

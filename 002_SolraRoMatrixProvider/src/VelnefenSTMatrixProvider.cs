@@ -143,7 +143,7 @@ namespace SolraRoMatrixProvider {
                                               new string[] { "\"", "\\0", "\""  }   // Used to do a post processing of results, alle matching string will be removed (e.g.\"Unit\"-> Unit).
                                              );
 
-                EventManager.Instance.addEntry( EventDataProvider.getEventData( EventType.eventInformation,
+                EventManager.Instance.addEntry( EventDataProvider.getEventData( EventType.INFO,
                                                                                 0,
                                                                                 "Loaded units." ) );
 
@@ -170,7 +170,7 @@ namespace SolraRoMatrixProvider {
                                               null
                                              );
 
-                EventManager.Instance.addEntry( EventDataProvider.getEventData( EventType.eventInformation,
+                EventManager.Instance.addEntry( EventDataProvider.getEventData( EventType.INFO,
                                                                                 0,
                                                                                 "Loaded texts." ) );
 
@@ -185,7 +185,7 @@ namespace SolraRoMatrixProvider {
                                               null  // Used to do a post processing of results, alle matching string will be removed (e.g.\"Unit\"-> Unit).
                                              );
 
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventInformation,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                 0,
                                                                                 "Loaded definitions."));
 
@@ -211,7 +211,7 @@ namespace SolraRoMatrixProvider {
                                                         null    // Used to do a post processing of results, alle matching string will be removed (e.g.\"Unit\"-> Unit).
                                                        );
 
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventInformation,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                 0,
                                                                                 "Loaded matrix identifiers."));
 
@@ -226,19 +226,19 @@ namespace SolraRoMatrixProvider {
                                                                     null    // Used to do a post processing of results, alle matching string will be removed (e.g.\"Unit\"-> Unit).
                                                                     );
 
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventInformation,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                 0,
                                                                                 "Loaded page instances."));
 
                 // Pages are placed only after both the grid names and the page definitions are
                 // complete, because each grid cell is looked up by name.
                 arlMatrix = this.createMatrix(arlMatrixStructure, dctPageType, fwsFirmwareSettings, ref intMaxColumns, ref intRows);
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventInformation,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                 0,
                                                                                 "Successfully matched types to matrix identifiers for device: " + fwsFirmwareSettings.DeviceName + " [" + fwsFirmwareSettings.FirmwareVersionString + "]"));
             } catch (Exception e) {
                 // All failures end up here. They are logged as exceptions and not rethrown.
-                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventException,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR,
                                                                                 0,
                                                                                 e.ToString()));
             }
@@ -255,7 +255,7 @@ namespace SolraRoMatrixProvider {
                                                             char chrValueStartChar,
                                                             string strValueEndList,
                                                             string strTrimSignList,
-                                                            string[] strRemoveStringList
+                                                            params string[] strRemoveStringList
                                                      ) {
             // Splits a file into key/value pairs with a character state machine. The file must
             // contain strKeyStart; a pair ends only when a value end character is read, so a pair
@@ -350,7 +350,7 @@ namespace SolraRoMatrixProvider {
                                                   );
                                 }catch(System.Exception){
                                     // The key could not be added as it already exists.
-                                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventWarning,
+                                    EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.WARNING,
                                                                                                    0,
                                                                                                    "Key '" + this.cleanString(sbdKeyBuilder.ToString(),
                                                                                                                                 chrTrimSignList,
@@ -778,7 +778,7 @@ namespace SolraRoMatrixProvider {
                                     intMaxColumns = intColumn;
                                 }
                         }else{
-                            EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.eventException,
+                            EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR,
                                                                                             0,
                                                                                             "Page [" + intRow.ToString() + "|" + intColumn.ToString() + "] unavailable: " + arlMatrixStructure[intRow][intColumn]));
                         }
@@ -924,7 +924,7 @@ namespace SolraRoMatrixProvider {
                                         CultureInfo.InvariantCulture.NumberFormat);
 
             }catch(Exception e) {
-                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.eventException,
+                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.ERROR,
                                                                                 0,
                                                                                 e.ToString()));
             }
@@ -941,7 +941,7 @@ namespace SolraRoMatrixProvider {
             try {
                 intValue = (int)(new DataTable().Compute(this.replaceDefinitionWithValue(strValue), null));
             }catch(Exception e) {
-                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.eventException,
+                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.ERROR,
                                                                                 0,
                                                                                 e.ToString()));
             }

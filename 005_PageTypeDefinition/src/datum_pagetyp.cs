@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Windows.Forms;
 using SolraRo;
-using EncodingHelper;
 using System.Text;
 using PriroRio;
 

@@ -3,7 +3,6 @@ using System;
 using System.Windows.Forms;
 using System.Diagnostics;
 using SolraRo;
-using EncodingHelper;
 using System.Text;
 using PriroRio;
 using System.Globalization;
