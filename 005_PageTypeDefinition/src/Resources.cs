@@ -90,9 +90,8 @@ namespace PageTypeDefinition
         {
             List<CultureInfo> languages = new List<CultureInfo>();
             string asmName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
-            // Unlike Text, this resource base name is the assembly name plus this class's
-            // namespace.
-            string ressourcesFile = MethodBase.GetCurrentMethod().DeclaringType.Namespace;
+            // The same resource base name as Text: the assembly name plus "Text".
+            string ressourcesFile = "Text";
             System.Resources.ResourceManager myMan = new System.Resources.ResourceManager(asmName + "." + ressourcesFile, System.Reflection.Assembly.GetExecutingAssembly());
             CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.NeutralCultures);
             foreach (CultureInfo c in cultures)

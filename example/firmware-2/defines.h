@@ -1,0 +1,3 @@
+
+#define LIM_POWER_MAX  500
+#define LEVEL_SERVICE  3

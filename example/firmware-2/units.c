@@ -1,0 +1,3 @@
+
+const unsigned char UNIT_KW[] = "kW\0";
+const textlisten_typ LIST_MODE[] = { &TXT_OFF[0], &TXT_ON[0] };
