@@ -190,9 +190,7 @@ namespace PageTypeDefinition
 			}
 			set
 			{
-				// Compares against the longest sub-page count rather than the number of entries,
-				// so a write can be skipped or go past the end.
-				if ((m_SubPageLists != null) && (Value < this.SubListLength) )
+				if ((m_SubPageLists != null) && (Value < m_SubPageLists.Count) )
 				{
 					m_SubPageLists[Value].AdditionalInfo = value;
 				}
