@@ -69,5 +69,27 @@ namespace Tests
             Page.DLL_InitConnection(ref code, 0, 0, "/no/such/device.txt", 2400, 0, 0);
             Assert.Equal(13001, code);
         }
+
+        [Fact]
+        public void ChannelReadsAndRawFramesGoThroughTheDllCalls()
+        {
+            OpenDevice();
+            int error = -1;
+            byte[] answer = new byte[256];
+            Page.DLL_LLRead(ref error, answer, 0, 0, 1, 0);
+            Assert.Equal(0, error);
+            Assert.StartsWith("8;3;1;01;00;Max power;", Encoding.ASCII.GetString(answer));
+
+            int length = 0;
+            Page.DLL_HLFunction(ref error, ref length, answer, new byte[] { 0x10, 0x5B }, 2);
+            Assert.Equal(13007, error);
+            byte[] message = new byte[256];
+            Page.DLL_getLastErrorMessage(message);
+            Assert.StartsWith("No answer", Encoding.ASCII.GetString(message));
+
+            byte[] date = new byte[4];
+            Page.DLL_getDateInMBusTypeF(date, 2024, 3, 5, 14, 30);
+            Assert.Equal(new byte[] { 30, 14, 0x05, 0x33 }, date);
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using PriroRio;
 using PageTypeDefinition;
 using SolraRoMatrixProvider;
 using Xunit;
@@ -61,6 +63,47 @@ namespace Tests
             RalmeVik device = SolraRoMatrix.loadDevice(project);
             Assert.Equal("OTHER METER", device.FirmwareSettings.DeviceName);
             Assert.Null(device.Matrix);
+        }
+
+        [Fact]
+        public void SavedDeviceReadsBack()
+        {
+            RalmeVik device = SolraRoMatrix.loadDevice(TestFiles.Project(1));
+            device.SecondaryAddress = device.Cell(0, 1);
+            string file = Path.Combine(TestFiles.NewFolder(), "device.xml");
+            Assert.True(SolraRoMatrix.saveDevice(file, device));
+
+            RalmeVik saved = (RalmeVik)XMLSerializer.loadObject(file, typeof(RalmeVik), Page.getAvailablePageTypes());
+            Assert.Equal(device.Rows, saved.Rows);
+            Assert.Equal(device.FirmwareSettings.ClassMappingTable, saved.FirmwareSettings.ClassMappingTable);
+            Assert.Equal(25, Assert.IsType<nummer_pagetyp>(saved.Cell(0, 1)).Value);
+            Assert.Equal(new[] { "Off", "On" }, Assert.IsType<list_pagetyp>(saved.Cell(1, 0)).IdentifierList);
+            Assert.Equal("Max power", saved.SecondaryAddress.Identifier);
+
+            Assert.False(SolraRoMatrix.saveDevice(Path.Combine(file, "no", "folder.xml"), device));
+            Assert.NotEqual("", SolraRoMatrix.LastErrorStatic());
+        }
+
+        [Fact]
+        public void CellFindsSubPagesAndTheSecondaryAddress()
+        {
+            RalmeVik device = SolraRoMatrix.loadDevice(TestFiles.Project(2));
+            list_pagetyp mode = (list_pagetyp)device.Cell(1, 0);
+            info_pagetyp sub = new info_pagetyp { Row = 4, Column = 0, Identifier = "On settings" };
+            mode.SubLists[1].SubPages.Add(sub);
+            info_pagetyp nested = new info_pagetyp { Row = 5, Column = 0 };
+            device.Cell(0, 0).PageList = new List<Page> { nested };
+
+            Assert.Same(sub, device.Cell(4, 0));
+            Assert.Same(nested, device.Cell(5, 0));
+            mode.Value = 0;
+            Assert.Null(device.Cell(4, 0));
+
+            int row, column;
+            Assert.False(device.GetMBusSecondaryCell(out row, out column));
+            device.SecondaryAddress = device.Cell(0, 2);
+            Assert.True(device.GetMBusSecondaryCell(out row, out column));
+            Assert.Equal(new[] { 0, 2 }, new[] { row, column });
         }
     }
 }
