@@ -59,7 +59,7 @@ namespace SolraRoMatrixProvider {
                 List<string> arlEntries = new List<string>();
                 foreach (string strEntry in this.getDictionaryValue(this._dcyTextUnit, strFields[2]).Split(',')) {
                     arlEntries.Add(this.getDictionaryValue(this._dcyTextUnit,
-                                                           this.cleanString(strEntry, " \t\r\n{}&".ToCharArray(), new string[] { "[0]", "&", "{", "}" })));
+                                                           this.cleanString(strEntry, " \t\r\n{}&".ToCharArray(), new string[] { "[0]" })));
                 }
                 list_pagetyp pagList = (list_pagetyp)pagObject;
                 pagList.IdentifierList = arlEntries.ToArray();
