@@ -22,6 +22,12 @@ namespace Tests
             Red = 1,
         }
 
+        private enum Sign
+        {
+            Minus = -1,
+            Plus = 1,
+        }
+
         /// <summary>
         /// Program.Setup reads its own file version through a Windows path, which resolves under
         /// Mono only with MONO_IOMAP=all and the current directory at /.
@@ -88,15 +94,43 @@ namespace Tests
             Assert.DoesNotContain("secret", file);
             Assert.DoesNotContain(Configuration.StartupFolderKey, file);
 
+            Assert.Equal(Path.Combine(folder, "settings.txt"), settings.FullName);
+
             Configuration loaded = new Configuration(null, folder, "settings.txt");
-            Assert.True(loaded.LoadFromFile(folder, "settings.txt"));
+            loaded["Default"] = "kept";
+            Assert.True(loaded.LoadFromFile());
             Assert.Equal("two\r\nlines", loaded.Get("Text"));
             Assert.Equal(12, loaded.GetInteger("Count"));
             Assert.Equal(0, loaded.GetInteger("Text"));
             Assert.Equal("", loaded.Get("Password"));
             Assert.Null(loaded["Password"]);
+            Assert.Equal("kept", loaded.Get("Default"));
+            Assert.EndsWith("Startup.txt", loaded.StartupFile);
 
             Assert.False(loaded.LoadFromFile(folder, "missing.txt"));
+            Assert.Equal("kept", loaded.Get("Default"));
+            Assert.Equal(12, loaded.GetInteger("Count"));
+        }
+
+        [Fact]
+        public void SettingsWithoutFolderAreSavedBesideTheProgram()
+        {
+            string name = "tests-" + Guid.NewGuid().ToString("N") + ".txt";
+            Configuration settings = new Configuration(null, null, name);
+            settings["A"] = "1";
+            try
+            {
+                Assert.True(settings.SaveToFile());
+                Assert.Equal(Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), name), settings.FullName);
+                Assert.True(File.Exists(settings.FullName));
+                Configuration loaded = new Configuration(null, null, name);
+                Assert.True(loaded.LoadFromFile());
+                Assert.Equal("1", loaded.Get("A"));
+            }
+            finally
+            {
+                File.Delete(settings.FullName);
+            }
         }
 
         [Fact]
@@ -141,6 +175,7 @@ namespace Tests
             Dictionary<int, string> numbers = new Dictionary<int, string> { { 1, "one" }, { 2, "two" } };
             Assert.Equal(2, Dictionaries.FirstKey("two", numbers, -1));
             Assert.Equal(-1, Dictionaries.FirstKey("three", numbers, -1));
+            Assert.Equal(-1, Dictionaries.FirstKey("one", (Dictionary<int, string>)null, -1));
             Assert.Equal(new List<string> { "     a = 1", "longer = 2" }, Dictionaries.Dump(new Dictionary<string, string> { { "a", "1" }, { "longer", "2" } }));
             Assert.Null(Dictionaries.Dump((List<KeyValuePair<string, string>>)null));
         }
@@ -159,6 +194,10 @@ namespace Tests
             Assert.Equal(1, Integers.CountDigits(0));
             Assert.Equal(6, Integers.CountDigits(100987));
             Assert.Equal(10, Integers.CountDigits(uint.MaxValue));
+            Assert.Equal(3, Integers.CountDigits(-100));
+            Assert.Equal(1, Enums.CountDigits(null));
+            Assert.True(Enums.Equals(Sign.Minus, Sign.Minus));
+            Assert.False(Enums.Equals(Sign.Minus, Sign.Plus));
         }
 
         [Fact]
@@ -181,6 +220,7 @@ namespace Tests
 
             Assert.Equal("Support " + typeof(Log).Assembly.GetName().Version, Instance.GetTypeInformationAssembly(typeof(Log)));
             Assert.Equal("Support.Log", Instance.GetTypeInformationName(typeof(Log)));
+            Assert.Equal("Tests.SupportTests : static ExecutableInformation()", Instance.CurrentLocation());
         }
     }
 }

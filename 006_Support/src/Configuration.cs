@@ -27,8 +27,7 @@ namespace Support
 
     public string FullName
     {
-      // Combines the startup folder with the settings file name; it does not use FolderName.
-      get { return Path.Combine(Settings[StartupFolderKey], FileName); }
+      get { return Path.Combine(FolderName, FileName); }
     }
 
     public string StartupFile
@@ -90,8 +89,8 @@ namespace Support
     {
       DoNotStore = null != doNotStore ? doNotStore.ToList() : new List<string>();
       FileName = string.IsNullOrEmpty(fileName) ? Path.GetFileNameWithoutExtension(Application.ExecutablePath) + "_cfg.txt" : fileName;
-      // Without a valid folder this falls back to the executable's path, not its directory.
-      FolderName = !string.IsNullOrEmpty(folder) && Directory.Exists(folder) ? folder : Application.ExecutablePath;
+      // Without a valid folder this falls back to the executable's directory.
+      FolderName = !string.IsNullOrEmpty(folder) && Directory.Exists(folder) ? folder : new FileInfo(Application.ExecutablePath).DirectoryName;
       UserDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
       Settings = new Dictionary<string, string>();
       Settings[StartupFolderKey] = new FileInfo(Application.ExecutablePath).DirectoryName;
@@ -165,8 +164,7 @@ namespace Support
 
     public bool LoadFromFile(string fileName)
     {
-      // Loading defaults to the user data folder while saving defaults to FolderName.
-      return LoadFromFile(UserDataFolder, fileName);
+      return LoadFromFile(FolderName, fileName);
     }
 
     public bool LoadFromFolder(string folder)
@@ -186,9 +184,6 @@ namespace Support
 
         string primary = Path.Combine(folder, new FileInfo(fileName).Name);
         Log.Write("\r\nReading configuration from file : " + primary);
-        // Existing settings, including the defaults for the startup keys, are discarded before
-        // reading.
-        Settings = new Dictionary<string, string>();
         using (StreamReader reader = new StreamReader(primary))
         {
           while (0 <= reader.Peek())

@@ -11,7 +11,7 @@ namespace Support
     /// </summary>
     public static T FirstKey<T>(string value, Dictionary<T, string> dictionary, T invalid)
     {
-      T key = default(T);
+      T key = invalid;
       try
       {
         IEnumerable<T> items = dictionary.Where(pair => pair.Value == value).Select(pair => pair.Key);

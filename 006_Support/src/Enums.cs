@@ -19,8 +19,7 @@ namespace Support
       bool match = false;
       try
       {
-        // Conversion to UInt32 throws for negative values, which then logs and yields false.
-        match = null == a || null == b ? false : a.GetType().FullName == b.GetType().FullName && Convert.ToUInt32(a) == Convert.ToUInt32(b);
+        match = null == a || null == b ? false : a.GetType().FullName == b.GetType().FullName && Convert.ToInt64(a) == Convert.ToInt64(b);
       }
       catch (Exception e)
       {

@@ -102,8 +102,7 @@ namespace Support
       string location = "";
       try
       {
-        // A new StackFrame with no skip count describes this method itself, not its caller.
-        MethodBase method = new StackFrame().GetMethod();
+        MethodBase method = new StackFrame(1).GetMethod();
         string namespaceName = string.Format("{0}.{1}", method.DeclaringType.Namespace, method.DeclaringType.Name);
         string methodName = string.Format("static {0}()", method.Name);
         location = string.Format("{0} : {1}", namespaceName, methodName);

@@ -22,13 +22,12 @@ namespace Support
 
     public static int CountDigits(int number)
     {
-      // Negative numbers give NaN from Log10, so the count they return is not a digit count.
       int count = 0;
       try
       {
         // Gotcha: Log10(0) = -infinity
         // 100987 has 6 digits, Log10(100000)=5
-        count = 0 == number ? 1 : (int)Math.Floor(Math.Log10(number) + 1);
+        count = 0 == number ? 1 : (int)Math.Floor(Math.Log10(Math.Abs((double)number)) + 1);
       }
       catch (Exception e)
       {
