@@ -53,6 +53,10 @@ namespace Tests
             nummer_pagetyp written = Assert.IsType<nummer_pagetyp>(nummer.write());
             Assert.Equal(40, written.Value);
             Assert.Contains("8;3;1;01;00;Max power;0;500;40;kW;", File.ReadAllText(file));
+            nummer.Value = 41;
+            byte[] answer = null;
+            nummer.write(ref answer);
+            Assert.StartsWith("8;3;1;01;00;Max power;0;500;41;kW;", Encoding.ASCII.GetString(answer));
 
             Assert.Equal(0, Assert.IsType<list_pagetyp>(Page.write(0, 1, Encoding.ASCII.GetBytes("0;"))).Value);
         }

@@ -75,6 +75,7 @@ namespace Tests
 
             index_pagetyp index = Create<index_pagetyp>("3;2;1;0A;1F;Index;0;9;4;");
             Assert.Equal(new[] { 10, 31, 0, 9, 4 }, new[] { index.Column, index.Row, index.LowerLimit, index.UpperLimit, index.Value });
+            Assert.Equal(11, Create<index_pagetyp>("3;2;1;0 B;1F;Index;0;9;4;").Column);
             Assert.Equal(Page.EnumLockLevel.Program, index.LockLevel);
             Assert.Equal(1, index.CurrentLocklevel);
 
@@ -82,6 +83,10 @@ namespace Tests
             Assert.Equal("12.050;", counter.getMBusData());
             Assert.Equal("5 5", counter.HighResolutionRest);
             Assert.Equal("kWh", counter.Unit);
+
+            byte[] percent = Telegram("8;3;1;0B;05;Share;0;100;5;_/o;");
+            percent[Array.IndexOf(percent, (byte)'_')] = 0xB0;
+            Assert.Equal("%", Assert.IsType<nummer_pagetyp>(Page.createObject(percent, false)).Unit);
 
             Assert.Equal(new DateTime(2024, 3, 5), Create<datum_pagetyp>("5;1;1;02;00;Date;05.03.24;00;").Value);
 
@@ -107,6 +112,8 @@ namespace Tests
             Assert.Contains("Zu wenige Parameter", Page.LastError);
             Assert.Null(Page.createObject(Telegram("8;3;1;0B;05;Primary address;0;250;5;kW;"), true));
             Assert.StartsWith("Page.createObject : can not create a layer page instance for page type 0x38", Page.LastError);
+            Assert.Null(Page.createObject(Telegram("B;2;1;06;00;Mode;2;Off|On;"), false));
+            Assert.Contains("list_pagetyp: Zu wenige Parameter", Page.LastError);
         }
 
         [Fact]
@@ -118,6 +125,10 @@ namespace Tests
             Assert.Equal("Modbus", layer.LayerIdentifier);
             Assert.Equal(0, layer.getActiveChannelIndex("M-Bus"));
             Assert.Equal(-1, layer.getActiveChannelIndex("BACnet"));
+
+            layer = Assert.IsType<layer_pagetyp>(Page.createObject(Telegram("3;2;1;06;00;Channel;2;M-Bus|Modbus|BACnet;1;"), true));
+            Assert.Equal(new[] { "M-Bus", "Modbus", "BACnet" }, layer.LayerList);
+            Assert.Equal("BACnet", layer.LayerIdentifier);
 
             layer_pagetyp counted = new layer_pagetyp(Create<index_pagetyp>("3;2;1;0A;1F;Channels;0;3;1;"));
             Assert.Equal(new[] { 1, 4, 2 }, new[] { counted.LowerLimit, counted.UpperLimit, counted.Value });
@@ -257,6 +268,16 @@ namespace Tests
             Assert.Equal("MWh", linked.getLinkedMatrixUnit(pages, 0));
             linked.MatrixUnitCoordinates = new Point(3, 0);
             Assert.Equal("kW", linked.getLinkedMatrixUnit(pages, 0));
+            linked.MatrixUnitCoordinates = new Point(1, 0);
+            Page.GetPageFunction = (row, column, list) => { string error; return Page.GetCell(row, column, -1, list, out error); };
+            try
+            {
+                Assert.Equal("MWh", linked.GetUnit(pages));
+            }
+            finally
+            {
+                Page.GetPageFunction = null;
+            }
 
             energy.AdditionalInfo = "[0/3]";
             Assert.Equal("[0/3]", energy.AdditionalInfo);

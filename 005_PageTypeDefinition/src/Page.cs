@@ -949,7 +949,7 @@ namespace PageTypeDefinition
 		/// <param name="answer"></param>
 		public Page read(ref byte[] answer)
 		{
-			return read(Column, Row);
+			return read(Column, Row, ref answer);
 		}
 
 		/// <summary>
@@ -1005,9 +1005,7 @@ namespace PageTypeDefinition
 					if (0 == intErrorCode)
 					{
 						answer = new byte[256];
-						// The read-back uses this page's Column and Row and ignores the answer
-						// buffer passed in, so answer stays a fresh 256-byte array and is not
-						// filled by the read.
+						// The read-back uses this page's Column and Row and fills answer.
 						p = read(ref answer);
 
 						Thread.Sleep(50);
@@ -1303,11 +1301,8 @@ namespace PageTypeDefinition
 				{
 					if ( null != GetPageFunction )
 					{
-						// The GetPageFunction path restarts level at 0, so a target list without
-						// AdditionalInfo keeps its own Unit instead of deriving one from its value
-						// text.
 						Page currentValue = GetPageFunction( page.MatrixUnitCoordinates.Y, page.MatrixUnitCoordinates.X, pagesToBeSearched );
-						strUnit = GetUnit( currentValue, pagesToBeSearched, 0, out errorMessage );
+						strUnit = GetUnit( currentValue, pagesToBeSearched, ++level, out errorMessage );
 					}
 					else
 					{
@@ -1570,10 +1565,8 @@ namespace PageTypeDefinition
 				}
 			}
 
-			// The parse uses strHex, not the filtered strTemp, so any non-hex character in the
-			// field (for example a space or line end) makes Int32.Parse throw a FormatException.
-			// Example: "1F" gives 31.
-			return (Int32.Parse(strHex, NumberStyles.HexNumber));
+			// Only the hex digits are parsed. Example: "1F" gives 31.
+			return (Int32.Parse(strTemp, NumberStyles.HexNumber));
 		}
 
 		#endregion

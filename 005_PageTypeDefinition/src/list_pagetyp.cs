@@ -349,9 +349,8 @@ namespace PageTypeDefinition
 		public list_pagetyp(byte[] dataMBus) : base(dataMBus)
 		{
 			List<byte[]> arrayList = splitArray(dataMBus, 0x3B);
-			// Field 8 is read below, which needs at least nine fields, so a record with exactly
-			// eight fields throws at arrayList[8].
-			if (8 <= arrayList.Count)
+			// Field 8 is read below, which needs at least nine fields.
+			if (9 <= arrayList.Count)
 			{
 				// Field 8 holds the selected index as text and field 7 holds the entry names
 				// separated by 0xA2.
