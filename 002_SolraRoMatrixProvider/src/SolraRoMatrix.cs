@@ -334,7 +334,7 @@ namespace SolraRoMatrixProvider
                         }
 
                         // if any page has subpages, iterate through those...
-                        if (null != pgaPage.PageList && pgaPage.PageList.Count > 0)
+                        if (null == pgaReturn && null != pgaPage.PageList && pgaPage.PageList.Count > 0)
                         {
                             pgaReturn = Cell(row, column, pgaPage.PageList);
                         }

@@ -48,7 +48,7 @@ namespace SolraRoMatrixProvider
 
                 // now go for texts - and if any text info is missing, load it here as well.
                 loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileText, _dcyTextUnit, "\nconst unsigned char ", "[", '"', @"\", " [],", null);
-                loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileText, _dcyTextUnit, "\nconst textlisten_typ ", "=", '{', "}", " ", @"\0");
+                loadKeyValueListFromFile(strBaseDirectory + fwsFirmwareSettings.FileText, _dcyTextUnit, "\nconst textlisten_typ ", "[", '{', "}", " ", @"\0");
                 EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO, 0, "Loaded texts."));
 
                 // now go for definitions.

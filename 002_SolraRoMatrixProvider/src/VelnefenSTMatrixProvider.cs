@@ -86,19 +86,18 @@ namespace SolraRoMatrixProvider {
                 // If there are not exactly seven fields, nothing is assigned, and the object keeps
                 // zeros and null strings instead of throwing.
                 if (null != strResult && strResult.Length == 7) {
-                    // int.Parse and float.Parse use the current culture and plain decimal syntax,
-                    // unlike the two offsets below.
+                    // The C source writes the factor and zero point with a decimal point, so they
+                    // are parsed in the invariant culture.
                     this.intDecimalNumber = int.Parse(strResult[0]);
-                    this.fltUnitFactor = float.Parse(strResult[1]);
-                    this.fltZeroPoint = float.Parse(strResult[2]);
+                    this.fltUnitFactor = float.Parse(strResult[1], CultureInfo.InvariantCulture);
+                    this.fltZeroPoint = float.Parse(strResult[2], CultureInfo.InvariantCulture);
                     // Int32Converter is used because it also accepts a hexadecimal "0x" prefix,
                     // which int.Parse does not.
                     this.intVifOffset = (int)new System.ComponentModel.Int32Converter().ConvertFromString(strResult[3]);
                     this.intVifeOffset = (int)new System.ComponentModel.Int32Converter().ConvertFromString(strResult[4]);
-                    // Trim removes any of the characters '&', '[', '0' and ']' from both ends. It
-                    // does not remove the sequence "&[0]" as a whole.
-                    this.strPreText = strResult[5].Trim("&[0]".ToCharArray());
-                    this.strUnitText = strResult[6].Trim("&[0]".ToCharArray());
+                    // "&NAME[0]" names the text NAME.
+                    this.strPreText = strResult[5].TrimStart('&').Replace("[0]", "");
+                    this.strUnitText = strResult[6].TrimStart('&').Replace("[0]", "");
                 }
             }
         };
@@ -766,7 +765,7 @@ namespace SolraRoMatrixProvider {
                         // The same Page instance is returned for a name that fills several cells.
                         // It is added once per cell, but it keeps only the last Row and Column set
                         // here.
-                        if (dtyPageType.TryGetValue(arlMatrixStructure[intRow][intColumn], out pagObject)) {
+                        if (dtyPageType.TryGetValue(arlMatrixStructure[intRow][intColumn], out pagObject) && null != pagObject) {
                             pagObject.Row = intRow;
                             pagObject.Column = intColumn;
                                 arlMatrix.Add(pagObject);
@@ -956,13 +955,13 @@ namespace SolraRoMatrixProvider {
          * In other words remove all symbols that are no numbers.
         */
         protected virtual string replaceDefinitionWithValue(string strExpression) {
-            // Each definition is replaced once, in dictionary order, by plain substring match. A
-            // value that brings in a name already passed in the loop is not expanded again.
+            // Longest names first, so a name that starts another one does not cut it, and each
+            // name is replaced by its own expanded value.
             string strExpressionLocal = strExpression;
 
-            foreach (KeyValuePair<string, string> kvpTemp in this._dcyDefines) {
+            foreach (KeyValuePair<string, string> kvpTemp in this._dcyDefines.OrderByDescending(kvp => kvp.Key.Length)) {
                 if (strExpressionLocal.Contains(kvpTemp.Key)) {
-                        strExpressionLocal = strExpressionLocal.Replace(kvpTemp.Key, kvpTemp.Value);
+                        strExpressionLocal = strExpressionLocal.Replace(kvpTemp.Key, this.replaceDefinitionWithValue(kvpTemp.Value));
                 }
             }
 

@@ -72,11 +72,12 @@ namespace SolraRoMatrixProvider {
         }
 
         /// <summary>
-        /// The "pre-text unit-text" of a unit key, or "" when the unit table lacks the key.
+        /// The "pre-text unit-text" of a unit key; a key the unit table lacks names the unit text
+        /// itself (2.x), and "" when neither holds it.
         /// </summary>
         private string getUnitText(string strUnitKey) {
             string[] strUnits = this.getDictionaryValue(this._dcyUnitTable, this._dcyTextUnit, new string[] { strUnitKey });
-            return 0 < strUnits.Length ? strUnits[0].Trim() : "";
+            return 0 < strUnits.Length ? strUnits[0].Trim() : (this.getDictionaryValue(this._dcyTextUnit, strUnitKey) ?? "").Trim();
         }
     }
 }
