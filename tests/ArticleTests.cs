@@ -36,14 +36,13 @@ namespace Tests
             page.Row = row;
             page.Column = column;
             page.VirtualCell_ID = id;
-            page.PageList = new List<Page>();
             return page;
         }
 
         public static info_pagetyp Info(string identifier, int row, params Page[] pages)
         {
             info_pagetyp info = Leaf(new info_pagetyp { Identifier = identifier }, row, 0, row * 1000);
-            info.PageList.AddRange(pages);
+            info.PageList = new List<Page>(pages);
             return info;
         }
 
@@ -83,9 +82,9 @@ namespace Tests
             ArticleOption verification = new ArticleOption { Number = OrderData.Verification, Category = ArticleOption.EnumCategoryOption.Verification, SpecialInfo = 1 };
             device.AddOption(verification);
             device.AddOption(verification);
+            Assert.Equal(new uint[] { 2, 3, 5, OrderData.Verification }, device.Options.Select(o => o.Number));
             device.RemoveOption(device.Options.First(o => 3 == o.Number));
-            Assert.Equal(OrderData.Verification, device.Options[0].Number);
-            Assert.Equal(new uint[] { OrderData.Device, OrderData.Verification, 2, 5 }, device.ArticleNumbers);
+            Assert.Equal(new uint[] { OrderData.Device, 2, 5, OrderData.Verification }, device.ArticleNumbers);
 
             ArticleVariant volume = device.SetVariant(new ArticleOption { Number = 1, Category = ArticleOption.EnumCategoryOption.Variant, ShortName = "Volume" });
             Assert.Same(volume, device.Variant);
@@ -98,9 +97,10 @@ namespace Tests
             device.Measure = ArticleDevice.EnumMeasure.Heat;
             device.Supply = ArticleDevice.EnumSupply.Battery;
             device.SwitchList[1] = ArticleDevice.EnumSwitch.Left;
+            device.SwitchList[2] = ArticleDevice.EnumSwitch.Left_Locked;
             List<string> hints = device.Hints();
             Assert.Equal("Heat, Battery", hints[0]);
-            Assert.Equal("Switches: Right, Left, Right, Right, Right", hints[1]);
+            Assert.Equal("Switches: Right, Left, Left, Right, Right", hints[1]);
             device.Supply = ArticleDevice.EnumSupply.invalid;
             Assert.Equal("Invalid", device.Hints()[0]);
         }
@@ -123,6 +123,9 @@ namespace Tests
             Assert.Equal("SN : 4711, 51000 - Heat meter, 1 - Volume", lines[0]);
             Assert.Equal("[00/02], (00002), 'Number 2': Value = '7'", lines[3]);
             Assert.Equal("[01/01], (01001), 'Number 1': Value = '3'", lines[5]);
+
+            device.Variant.PageList.Add(null);
+            Assert.False(device.GetPageList(out pages));
         }
 
         [Fact]
@@ -141,6 +144,12 @@ namespace Tests
 
             layer.SocketRelationship = layer_pagetyp.EnumAssociatedSocket.Socket_All;
             Assert.Same(layer, Assert.Single(device.getSocketSpecificPageList(1)[0].PageList));
+
+            layer.SocketRelationship = layer_pagetyp.EnumAssociatedSocket.Socket_1;
+            device.Socket_2 = card;
+            Assert.Same(layer, Assert.Single(device.getSocketSpecificPageList(2)[0].PageList));
+            ArticleCard bus = device.Socket_2 = OrderData.NewCard(OrderData.BusCard, ArticleCard.EnumCategoryCard.Bus);
+            Assert.Same(bus.PageList[0].PageList[1], Assert.Single(device.getSocketSpecificPageList(2)[0].PageList));
         }
 
         [Fact]
@@ -189,7 +198,7 @@ namespace Tests
             nummer_pagetyp changed = (nummer_pagetyp)source.PageList[0].PageList[1];
             changed.Value = 42;
             changed.HasBeenChanged = true;
-            target.TakeModifiedValuesFrom(source);
+            Assert.True(target.TakeModifiedValuesFrom(source));
             nummer_pagetyp taken = (nummer_pagetyp)target.PageList[0].PageList[1];
             Assert.Equal(42, taken.Value);
             Assert.True(taken.HasBeenChanged);

@@ -66,6 +66,17 @@ namespace Tests
         }
 
         [Fact]
+        public void VariantGivenAsAnOptionLeavesTheOptions()
+        {
+            ArticleDevice device;
+            Device_SAP order = NewOrder(out device);
+            Assert.NotNull(order.AddArticle(new ArticleOption { Number = 1, Category = ArticleOption.EnumCategoryOption.Variant, ShortName = "Volume" }));
+            Assert.Equal("Volume", device.Variant.ShortName);
+            Assert.Single(device.ArticleBaseNumbers, 1u);
+            Assert.NotNull(order.AddArticle(new ArticleOption { Number = OrderData.Verification, Category = ArticleOption.EnumCategoryOption.Verification }));
+        }
+
+        [Fact]
         public void CardMovesAsideForACardThatPrefersItsSlot()
         {
             ArticleDevice device;
@@ -105,7 +116,10 @@ namespace Tests
 
             order.VerifyTemperatures = false;
             order.AbsoluteTempMin = -10;
+            order.TempDiffMin = 250;
             order.VerifyTemperatures = true;
+            Assert.Equal(0, order.VerifyTemperatureRange(0, 200, 3, 190));
+            Assert.Equal(32 | 64, order.VerifyTemperatureRange(0, 200, 201, 202));
             Assert.False(order.AssertTemperatureRange());
             Assert.Equal(new[] { 0, 200, 3, 200 }, new[] { order.AbsoluteTempMin, order.AbsoluteTempMax, order.TempDiffMin, order.TempDiffMax });
             Assert.EndsWith("test_temp5; ", order.TemperaturErrors);
@@ -119,7 +133,7 @@ namespace Tests
             RalmeVik matrix = new RalmeVik { SecondaryAddress = new nummer_pagetyp { Row = 0, Column = 1 } };
             order.MatrixInterface = matrix;
             order.MatrixInterface = null;
-            order.SetMBusSecondaryAddressToSerialNumber(4712, device);
+            Assert.True(order.SetMBusSecondaryAddressToSerialNumber(4712, device));
             Assert.Equal(4712, ((nummer_pagetyp)device.PageList[0].PageList[0]).Value);
             Assert.Equal(7, ((nummer_pagetyp)device.PageList[0].PageList[1]).Value);
 
@@ -196,6 +210,12 @@ namespace Tests
             Assert.Equal(7u, imported.Order);
             Assert.False(Import("<Device_SAP>", 8, 0, 0, variants, devices, out imported, out error, out status));
             Assert.StartsWith("Import error: order 8 could not be read: ", error);
+
+            ((nummer_pagetyp)device.PageList[0].PageList[1]).Value = 42;
+            device.Options = device.Options.Where(o => 4 != o.Number).ToArray();
+            Assert.True(Import(Export(order), 7, 0, 0, variants, devices, out imported, out error, out status), error);
+            Assert.Null(imported.Parameter.Variant);
+            Assert.Equal(42, ((nummer_pagetyp)imported.Parameter.PageList[0].PageList[1]).Value);
         }
     }
 }

@@ -275,8 +275,8 @@ namespace PageTypeDefinition
 
 		/// <summary>
 		/// The names are reversed: sourceList holds this article's pages and receives the values,
-		/// while destList holds the other article's pages and provides them. This always returns
-		/// false, even after values have been copied.
+		/// while destList holds the other article's pages and provides them. Returns whether both
+		/// page lists were built.
 		/// </summary>
 		public bool TakeModifiedValuesFrom(Article article)
 		{
@@ -338,6 +338,7 @@ namespace PageTypeDefinition
 					{
 					}
 				}
+				ret = bResult;
 			}
 			catch (System.Exception ex)
 			{
@@ -407,12 +408,15 @@ namespace PageTypeDefinition
           }
         }
 
-				foreach (Page page in root.PageList)
-        {
-          bResult &= BuildDevicePageList(ref pageList, page, layer);
-					if (!bResult)
+				if (null != root.PageList)
+				{
+					foreach (Page page in root.PageList)
 					{
-						break;
+						bResult &= BuildDevicePageList(ref pageList, page, layer);
+						if (!bResult)
+						{
+							break;
+						}
 					}
 				}
 

@@ -239,7 +239,7 @@ namespace PageTypeDefinition
                                     break;
                 }
                     
-                Result = true;
+                Result = CollectionSuccessful;
             }
             catch (Exception xc)
             {
@@ -369,19 +369,18 @@ namespace PageTypeDefinition
         }
 
         /// <summary>
-        /// The variant handling runs first, and the option is then stored as well. If it is the
-        /// device's variant, RemoveVariantsFromOptions has already run before the Add, so the entry
-        /// remains in the option list.
+        /// The option is stored first and the variant handling runs then. If it is the device's
+        /// variant, RemoveVariantsFromOptions takes the entry out of the option list again.
         /// </summary>
         public void AddOption(ArticleOption option)
         {
-            SetVariant(option);
             if (!this.m_OptionList.ContainsKey(option.Number))
             {
                 this.m_OptionList.Add(option.Number, option);
                 Device_SAP.Log(String.Format(" + option: {0} ({1})", option.ShortName, option.Number));
                 if (null != Event_ListChanged) this.Event_ListChanged(this, null);
             }
+            SetVariant(option);
         }
 
         public void RemoveOption(ArticleOption option)
@@ -428,8 +427,8 @@ namespace PageTypeDefinition
         public ArticleCard Socket_2     { get { return this.m_Socket2; } set { this.m_Socket2 = value; } }
         /// <summary>
         /// The getter returns a new array on each call, so writing into it does not change the
-        /// stored options. Options whose SpecialInfo has bit 0 set come first, in dictionary order,
-        /// and all other options follow.
+        /// stored options. Options whose SpecialInfo has bit 0 (EnumHints.WritePageAsLast) clear
+        /// come first, in dictionary order, and the options with the bit set follow.
         /// </summary>
         public ArticleOption[] Options
         {
@@ -442,13 +441,13 @@ namespace PageTypeDefinition
                 string Debug = ""; int index = 0; bool specialInfo = false;
                 foreach (KeyValuePair<uint, ArticleOption> pair in this.m_OptionList)
                 {
-                    // Example: SpecialInfo 3 has bit 0 set and goes to the front, SpecialInfo 2
-                    // does not and goes to the back.
+                    // Example: SpecialInfo 2 has bit 0 clear and goes to the front, SpecialInfo 3
+                    // has it set and goes to the back.
                     specialInfo = 0 < (pair.Value.SpecialInfo & 1);
                     if (0 == Debug.Length) { if (!specialInfo) Debug += pair.Value.Number.ToString(); }
                     else { if(!specialInfo) Debug += String.Format(", {0}", pair.Value.Number.ToString()); }
 
-                    if (specialInfo)
+                    if (!specialInfo)
                         Array[index++] = pair.Value;
                     else
                         specialInfoSetOptionlist.Add(pair.Value);
@@ -714,11 +713,9 @@ namespace PageTypeDefinition
                     default: temp = "Invalid"; break;
                 }
                 list.Add(temp);
-                // Locked positions and invalid are all shown as "Right" here, which differs from
-                // SwitchLeft.
-                temp = "Switches: " + ((EnumSwitch.Left == this.m_SwitchList[0]) ? "Left" : "Right");
+                temp = "Switches: " + (SwitchLeft(0) ? "Left" : "Right");
                 for (int i = 1; i < this.m_SwitchList.Length; i++)
-                    temp += (EnumSwitch.Left == this.m_SwitchList[i]) ? ", Left" : ", Right";
+                    temp += SwitchLeft(i) ? ", Left" : ", Right";
                 list.Add(temp);
                 list.Add("Socket 1: " + ((null != this.m_Socket1) ? this.m_Socket1.Number.ToString() + ", " + this.m_Socket1.ShortName : " - "));
                 list.Add("Socket 2: " + ((null != this.m_Socket2) ? this.m_Socket2.Number.ToString() + ", " + this.m_Socket2.ShortName : " - "));
@@ -807,11 +804,11 @@ namespace PageTypeDefinition
                         case ArticleCard.EnumCategoryCard.Bus:
                             // These are fallback child pages. They are kept only if no layer page
                             // of the card belongs to this socket or to all sockets.
-                            if(1 < this.m_Socket2.PageList.Count) infopage.PageList = new List<Page>() { (1 < this.m_Socket2.PageList.Count) ? this.m_Socket2.PageList[0].PageList[1] : null };
+                            if(1 < this.m_Socket2.PageList[0].PageList.Count) infopage.PageList = new List<Page>() { (1 < this.m_Socket2.PageList[0].PageList.Count) ? this.m_Socket2.PageList[0].PageList[1] : null };
                             break;
                         case ArticleCard.EnumCategoryCard.Output:
                             if (95228 == this.m_Socket2.Number || 95229 == this.m_Socket2.Number)
-                                infopage.PageList = new List<Page>() { (2 < this.m_Socket2.PageList.Count) ? this.m_Socket2.PageList[0].PageList[2] : null };
+                                infopage.PageList = new List<Page>() { (2 < this.m_Socket2.PageList[0].PageList.Count) ? this.m_Socket2.PageList[0].PageList[2] : null };
                             break;
                     }
                     break;

@@ -643,10 +643,11 @@ namespace PageTypeDefinition
                         {
                             ArticleDevice clipboard = new ArticleDevice();
 
-                            // The old page values are copied onto the catalogue article before its
-                            // page list replaces the device's, so values edited by the user carry
-                            // over into the new layout.
-                            clipboard.PageList = device.Parameter.m_PageListOld;
+                            // The old page values (the device's own pages when it had no variant)
+                            // are copied onto the catalogue article before its page list replaces
+                            // the device's, so values edited by the user carry over into the new
+                            // layout.
+                            clipboard.PageList = device.Parameter.m_PageListOld ?? device.Parameter.PageList;
                             article.TakeModifiedValuesFrom(clipboard);
 
                             device.Parameter.PageList = article.PageList;
@@ -1044,7 +1045,7 @@ namespace PageTypeDefinition
         }
         /// <summary>
         /// Writes SN into the number cells, layers 0 to 2, at the matrix's secondary address
-        /// position, for each 11000 info page of the article. The return value is always false.
+        /// position, for each 11000 info page of the article. Returns true when a cell was written.
         /// </summary>
         public bool SetMBusSecondaryAddressToSerialNumber(Article article)
         {
@@ -1070,6 +1071,7 @@ namespace PageTypeDefinition
                                     if (cell is nummer_pagetyp)
                                     {
                                         ((nummer_pagetyp)cell).Value = (int)SN;
+                                        result = true;
                                     }
                                 }
                             }
@@ -1087,7 +1089,7 @@ namespace PageTypeDefinition
         /// <summary>
         /// Only number cells still at 0 are written, so a serial number already set by hand or by
         /// import is kept. MatrixInterface must be set, or the call throws and the exception lands
-        /// in LastErrorMessage. The return value is always false.
+        /// in LastErrorMessage. Returns true when a cell was written.
         /// </summary>
         public bool SetMBusSecondaryAddressToSerialNumber(uint SN, ArticleDevice device)
         {
@@ -1126,6 +1128,7 @@ namespace PageTypeDefinition
                                     );
 
                                 ((nummer_pagetyp)dpg.ReferencedPage).Value = (int)SN;
+                                result = true;
                             }
                         }
                     }
@@ -1312,10 +1315,7 @@ namespace PageTypeDefinition
                         // because of the break below.
                         if (ArticleOption.EnumCategoryOption.Verification == option.Category && 50000 <= option.Number)
                         {
-                            // This test reads the TempDiffMin property, not the tempDiffMin
-                            // argument, so a pending diff-min value is compared against 200 only
-                            // after it has been stored.
-                            if (0 > absoluteTempMin || 200 < absoluteTempMax || 3 > tempDiffMin || 200 < TempDiffMin)
+                            if (0 > absoluteTempMin || 200 < absoluteTempMax || 3 > tempDiffMin || 200 < tempDiffMin)
                             {
                                 errorCode |= (64);
                                 TemperaturErrors += string.Format(string.Format("{0}; ", Resources.Text("Temperatur_7")), option.ShortName);
