@@ -12,7 +12,6 @@ namespace Support
     private List<string> DoNotStore;
     private string FileName;
     private string FolderName;
-    private string UserDataFolder;
     private Dictionary<string, string> Settings;
 
     public static string StartupFileKey
@@ -91,7 +90,6 @@ namespace Support
       FileName = string.IsNullOrEmpty(fileName) ? Path.GetFileNameWithoutExtension(Application.ExecutablePath) + "_cfg.txt" : fileName;
       // Without a valid folder this falls back to the executable's directory.
       FolderName = !string.IsNullOrEmpty(folder) && Directory.Exists(folder) ? folder : new FileInfo(Application.ExecutablePath).DirectoryName;
-      UserDataFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
       Settings = new Dictionary<string, string>();
       Settings[StartupFolderKey] = new FileInfo(Application.ExecutablePath).DirectoryName;
       Settings[StartupFileKey] = "Startup.txt";
