@@ -37,6 +37,9 @@ namespace Tests
             AssertSameSettings(settings, (FirmwareSettings)XMLSerializer.loadObject(file, typeof(FirmwareSettings), null));
             Assert.Equal("FirmwareSettings", XMLSerializer.getTypeName(file));
             AssertSameSettings(settings, Deep.Copy(settings, null));
+
+            Assert.True(XMLSerializer.saveObject(file, new FirmwareSettings(), typeof(FirmwareSettings), null), XMLSerializer.LastErrorStatic());
+            Assert.Null(((FirmwareSettings)XMLSerializer.loadObject(file, typeof(FirmwareSettings), null)).FirmwareVersion);
         }
 
         [Fact]
@@ -54,6 +57,10 @@ namespace Tests
             Assert.Equal("", XMLSerializer.getTypeName("/no/such/file.xml"));
             Assert.Throws<InvalidOperationException>(() => XMLSerializer.loadFromStream(StringHelper.GenerateStreamFromString("<Other/>"), typeof(FirmwareSettings)));
             Assert.Null(XMLSerializer.getTypeFromXML("<FirmwareSettings/>"));
+
+            string duplicateKey = File.ReadAllText(TestFiles.Project(1)).Replace("<string>float_typ</string>", "<string>info_typ</string>");
+            Assert.Null(XMLSerializer.DeSerializeFromXml<FirmwareSettings>(duplicateKey, null));
+            Assert.Contains("ArgumentException", XMLSerializer.LastErrorStatic());
         }
 
         [Fact]

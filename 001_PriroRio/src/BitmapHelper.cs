@@ -51,13 +51,14 @@ namespace PriroRio
 
         public static Bitmap copyBitmap(Bitmap bmpOriginal, float fltResolution)
         {
-            // The copy takes the size of the original and the given resolution in both axes. The
-            // original itself is neither changed nor disposed.
+            // The copy takes the size of the original and the given resolution in both axes, and
+            // its pixels one for one whatever the original's resolution. The original itself is
+            // neither changed nor disposed.
             Bitmap newBitmap = getEmptyWhiteBitmap(bmpOriginal.Width, bmpOriginal.Height, fltResolution, fltResolution);
 
             using (Graphics g = Graphics.FromImage(newBitmap)) // get the drawing controls of the target bitmap
             {
-                g.DrawImage(bmpOriginal, new Point(0, 0));
+                g.DrawImage(bmpOriginal, new Rectangle(0, 0, bmpOriginal.Width, bmpOriginal.Height));
             }
 
             return newBitmap;
@@ -89,7 +90,7 @@ namespace PriroRio
 
                     if (true == bolShowRectangle)
                     {
-                        grpImage.DrawRectangle(new Pen(Brushes.Black), rctDrawArea.X, rctDrawArea.Y, rctDrawArea.Width, rctDrawArea.Height);
+                        grpImage.DrawRectangle(Pens.Black, rctDrawArea.X, rctDrawArea.Y, rctDrawArea.Width, rctDrawArea.Height);
                     }
                 }
 
@@ -125,7 +126,7 @@ namespace PriroRio
 
                     if (true == bolShowRectangle)
                     {
-                        grpImage.DrawRectangle(new Pen(Brushes.Black), rctDrawAreaLocal.X, rctDrawAreaLocal.Y, rctDrawAreaLocal.Width, rctDrawAreaLocal.Height);
+                        grpImage.DrawRectangle(Pens.Black, rctDrawAreaLocal.X, rctDrawAreaLocal.Y, rctDrawAreaLocal.Width, rctDrawAreaLocal.Height);
                     }
 
                     // The transform is reset for every string, so the next area's translation is
@@ -191,6 +192,9 @@ namespace PriroRio
                     }
                 default:
                     {
+                        new1bppIndexedImage.UnlockBits(bmd1bpp);
+                        new1bppIndexedImage.Dispose();
+                        bmpImage.UnlockBits(bmd);
                         throw new Exception("Unsupported picture format. The format '" + bmpImage.PixelFormat.ToString() + "' is not supported.");
                     }
             }

@@ -26,7 +26,10 @@ namespace PriroRio
             {
                 try
                 {
-                    XMLSerializer.saveToStream(msWrite = new MemoryStream(), original, original.GetType(), tpyPossibleTypes);
+                    if (!XMLSerializer.saveToStream(msWrite = new MemoryStream(), original, original.GetType(), tpyPossibleTypes))
+                    {
+                        throw new InvalidOperationException(XMLSerializer.LastErrorStatic());
+                    }
                     // Writing leaves the position at the end of the stream. It must be rewound
                     // before reading back.
                     msWrite.Seek(0, SeekOrigin.Begin);

@@ -28,7 +28,7 @@ namespace PriroRio
         [XmlIgnore]
         public Version FirmwareVersion { get { return _vsnFirmwareVersion; } set { _vsnFirmwareVersion = value; } }
 
-        public string FirmwareVersionString { get { return String.Format("{0}.{1}.{2}", _vsnFirmwareVersion.Major, _vsnFirmwareVersion.Minor, _vsnFirmwareVersion.Build); } set { _vsnFirmwareVersion = new Version(value); } }
+        public string FirmwareVersionString { get { return (null == _vsnFirmwareVersion) ? null : _vsnFirmwareVersion.ToString((0 > _vsnFirmwareVersion.Build) ? 2 : 3); } set { _vsnFirmwareVersion = new Version(value); } }
 
         [XmlIgnore]
         public int FirmwareVersionMajor { get { return _vsnFirmwareVersion.Major; } }

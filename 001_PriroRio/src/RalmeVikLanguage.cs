@@ -57,7 +57,7 @@ namespace PriroRio
 
                     // Keys are looked up in upper case and trimmed, so ids that differ only in
                     // case or surrounding spaces find the same text.
-                    string strText = rm.GetString(id.ToUpper().Trim());
+                    string strText = rm.GetString(id.ToUpperInvariant().Trim());
                     if ((null == strText) || (strText.Length < 1))
                     {
                         result = id;

@@ -41,8 +41,8 @@ namespace PriroRio
 					reader.ReadStartElement("value");
 					TValue tvalue = (TValue)((object)xmlSerializer2.Deserialize(reader));
 					reader.ReadEndElement();
-					// A duplicate key throws here and lands in the catch, so entries read before
-					// it stay in the dictionary.
+					// A duplicate key throws here and the catch passes it on, like any other
+					// malformed item.
 					base.Add(tkey, tvalue);
 					reader.ReadEndElement();
 					// This skips whitespace so the loop test sees either the next item or the
@@ -54,6 +54,7 @@ namespace PriroRio
 			catch (Exception ex)
 			{
 				Debug.WriteLine(ex.ToString());
+				throw;
 			}
 		}
 		public void WriteXml(XmlWriter writer)
@@ -78,6 +79,7 @@ namespace PriroRio
 			catch (Exception ex)
 			{
 				Debug.WriteLine(ex.ToString());
+				throw;
 			}
 		}
 	}
