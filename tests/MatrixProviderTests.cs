@@ -105,7 +105,7 @@ namespace Tests
         public void DefinesCascadeAndTextFileListsAreFound()
         {
             string project = Project(2, "defines.h", "#define LEVEL_SERVICE  3\n",
-                                        "#define LEVEL_SERVICE  3\n#define LIM_0  0\n#define LIM_3000  3000\n#define LIM_3000_DATEN  (LIM_0 + LIM_3000)\n#define LIM_1  5\n#define LIM_10  10\n",
+                                        "#define LEVEL_SERVICE  3\n#define LIM_0 0\n#define LIM_3000  3000\n#define LIM_3000_DATEN  (LIM_0 + LIM_3000)\n#define LIM_1  5\n#define LIM_10  10\n",
                                         "matrix.c", "LIM_POWER_MAX, 25", "LIM_3000_DATEN, LIM_10",
                                         "units.c", "const textlisten_typ LIST_MODE[] = { &TXT_OFF[0], &TXT_ON[0] };", "",
                                         "texts.c", "\nconst unsigned char TXT_NAME", "\nconst textlisten_typ LIST_MODE[] = { &TXT_OFF[0], &TXT_ON[0] };\nconst unsigned char TXT_NAME");

@@ -478,9 +478,7 @@ namespace SolraRoMatrixProvider
             catch (Exception ex)
             {
                 EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR, 0, ex.ToString()));
-                // On an exception this takes the serializer's last error, which may be empty or
-                // belong to an earlier call. The exception text itself only goes to the event log.
-                s_LastError = XMLSerializer.LastErrorStatic();
+                s_LastError = ex.ToString();
             }
             return blnReturn;
         }

@@ -17,7 +17,8 @@ namespace SolraRoMatrixProvider {
         #region variables
         /// <summary>
         /// States of the character-level scanner in loadKeyValueListFromFile. The scanner moves
-        /// through these states in order and returns to FindKeyStart after each pair.
+        /// through these states in order, past FindValueStart where the key end character opens
+        /// the value, and returns to FindKeyStart after each pair.
         /// </summary>
         internal enum KeyValueExtractingStatus {
             FindKeyStart,   //!< Find starting sequence of a new key-value pair.
@@ -313,11 +314,13 @@ namespace SolraRoMatrixProvider {
                         // Received key start sequence so now colect all chars until end sequence is reached for key.
                         case KeyValueExtractingStatus.FindKeyEnd:
                             // Every character up to the first key end character belongs to the
-                            // key, including a leading space that cleanString trims later.
+                            // key, including a leading space that cleanString trims later. A key
+                            // end that is also the value start character opens the value at once,
+                            // so "#define A 1" with a single space keeps its value.
                             if (!chrKeyEndList.Contains((char)intChar)) {
                                 sbdKeyBuilder.Append((char)intChar);
                             } else {
-                                enmKeyValueExtractingStatus = KeyValueExtractingStatus.FindValueStart;
+                                enmKeyValueExtractingStatus = ((char)intChar == chrValueStartChar) ? KeyValueExtractingStatus.FindValueEnd : KeyValueExtractingStatus.FindValueStart;
                             }
 
                             break;
