@@ -28,6 +28,11 @@ namespace Tests
             Plus = 1,
         }
 
+        private enum Large : ulong
+        {
+            Max = ulong.MaxValue,
+        }
+
         /// <summary>
         /// Program.Setup reads its own file version through a Windows path, which resolves under
         /// Mono only with MONO_IOMAP=all and the current directory at /.
@@ -87,6 +92,7 @@ namespace Tests
             settings["Text"] = "two\r\nlines";
             settings["Count"] = 12;
             settings["Password"] = "secret";
+            settings["Folder"] = @"C:\new\records";
             Assert.True(settings.SaveToFile());
 
             string file = File.ReadAllText(Path.Combine(folder, "settings.txt"));
@@ -100,6 +106,7 @@ namespace Tests
             loaded["Default"] = "kept";
             Assert.True(loaded.LoadFromFile());
             Assert.Equal("two\r\nlines", loaded.Get("Text"));
+            Assert.Equal(@"C:\new\records", loaded.Get("Folder"));
             Assert.Equal(12, loaded.GetInteger("Count"));
             Assert.Equal(0, loaded.GetInteger("Text"));
             Assert.Equal("", loaded.Get("Password"));
@@ -198,6 +205,7 @@ namespace Tests
             Assert.Equal(1, Enums.CountDigits(null));
             Assert.True(Enums.Equals(Sign.Minus, Sign.Minus));
             Assert.False(Enums.Equals(Sign.Minus, Sign.Plus));
+            Assert.True(Enums.Equals(Large.Max, Large.Max));
         }
 
         [Fact]

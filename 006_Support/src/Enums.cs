@@ -19,7 +19,7 @@ namespace Support
       bool match = false;
       try
       {
-        match = null == a || null == b ? false : a.GetType().FullName == b.GetType().FullName && Convert.ToInt64(a) == Convert.ToInt64(b);
+        match = null == a || null == b ? false : a.GetType().FullName == b.GetType().FullName && Convert.ToDecimal(a) == Convert.ToDecimal(b);
       }
       catch (Exception e)
       {

@@ -106,7 +106,7 @@ namespace Support
         // Refuses to start the running executable itself, which would relaunch it endlessly.
         if (NormalizePath(Application.ExecutablePath) != NormalizePath(exeFileName))
         {
-          success = new Process { StartInfo = { FileName = exeFileName, WindowStyle = ProcessWindowStyle.Normal, WorkingDirectory = Environment.CurrentDirectory } }.Start();
+          using (Process process = new Process { StartInfo = { FileName = exeFileName, WindowStyle = ProcessWindowStyle.Normal, WorkingDirectory = Environment.CurrentDirectory } }) success = process.Start();
           if (success)
           {
             Log.Write("\r\nStarted process : " + exeFileName);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Text.RegularExpressions;
 
 namespace Support
 {
@@ -7,8 +8,8 @@ namespace Support
   public class Strings
   {
     /// <summary>
-    /// Escapes NUL, CR and LF so that a value always fits on one line of a settings file; null or
-    /// empty input gives "".
+    /// Escapes the backslash, NUL, CR and LF so that a value always fits on one line of a settings
+    /// file; null or empty input gives "".
     /// </summary>
     public static string Serialize(string text)
     {
@@ -17,7 +18,7 @@ namespace Support
       {
         if (false == string.IsNullOrEmpty(text))
         {
-          output = text.Replace("\0", "\\0").Replace("\r", "\\r").Replace("\n", "\\n");
+          output = text.Replace("\\", "\\\\").Replace("\0", "\\0").Replace("\r", "\\r").Replace("\n", "\\n");
         }
       }
       catch (Exception e)
@@ -34,9 +35,9 @@ namespace Support
       {
         if (false == string.IsNullOrEmpty(text))
         {
-          // The reverse of Serialize, but a literal backslash followed by 0, r or n in the
-          // original text also turns into a control character here.
-          output = text.Replace("\\0", "\0").Replace("\\r", "\r").Replace("\\n", "\n");
+          // The reverse of Serialize in one pass from the left, so an escaped backslash is never
+          // read as the start of another escape.
+          output = Regex.Replace(text, @"\\[\\0rn]", match => @"\\" == match.Value ? @"\" : @"\0" == match.Value ? "\0" : @"\r" == match.Value ? "\r" : "\n");
         }
       }
       catch (Exception e)
