@@ -173,7 +173,7 @@ namespace Maintenance
         {
             // The channel is added to the list before it is opened, so if OpenChannel throws the
             // channel stays registered without having been opened.
-            _arlPipes.Add(opcPipe);
+            lock (_arlPipes) _arlPipes.Add(opcPipe);
             opcPipe.OpenChannel();
         }
 
@@ -186,7 +186,9 @@ namespace Maintenance
         {
             // CloseChannel runs only when the channel was actually registered; removing an unknown
             // or already removed channel does nothing.
-            if (_arlPipes.Remove(opcPipe))
+            bool removed;
+            lock (_arlPipes) removed = _arlPipes.Remove(opcPipe);
+            if (removed)
             {
                 opcPipe.CloseChannel();
                 
@@ -262,7 +264,10 @@ namespace Maintenance
         /// <param name="fifFileInfo">The event that should be logged.</param>
         private void provideInformationForPipes(EventData fifFileInfo)
         {
-            foreach (IOutPutChannel opcPipe in _arlPipes)
+            // The channels are fed from a copy, so another thread may add or remove one meanwhile.
+            IOutPutChannel[] pipes;
+            lock (_arlPipes) pipes = _arlPipes.ToArray();
+            foreach (IOutPutChannel opcPipe in pipes)
             {
                 try
                 {
