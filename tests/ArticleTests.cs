@@ -85,6 +85,11 @@ namespace Tests
             Assert.Equal(new uint[] { 2, 3, 5, OrderData.Verification }, device.Options.Select(o => o.Number));
             device.RemoveOption(device.Options.First(o => 3 == o.Number));
             Assert.Equal(new uint[] { OrderData.Device, 2, 5, OrderData.Verification }, device.ArticleNumbers);
+            ArticleDevice copy = new ArticleDevice(device);
+            copy.RemoveOption(copy.Options[0]);
+            copy.SwitchList[0] = ArticleDevice.EnumSwitch.Left;
+            Assert.Equal(new uint[] { 2, 5, OrderData.Verification }, device.Options.Select(o => o.Number));
+            Assert.Equal(ArticleDevice.EnumSwitch.Right, device.SwitchList[0]);
 
             ArticleVariant volume = device.SetVariant(new ArticleOption { Number = 1, Category = ArticleOption.EnumCategoryOption.Variant, ShortName = "Volume" });
             Assert.Same(volume, device.Variant);
@@ -103,6 +108,11 @@ namespace Tests
             Assert.Equal("Switches: Right, Left, Left, Right, Right", hints[1]);
             device.Supply = ArticleDevice.EnumSupply.invalid;
             Assert.Equal("Invalid", device.Hints()[0]);
+
+            device.Variant = null;
+            device.Options = device.Options.Concat(new[] { new ArticleVariant { Number = 4, ShortName = "Flow" } }).ToArray();
+            Assert.Contains(device.ArticleList, a => 4 == a.Number);
+            Assert.Equal(4u, device.Variant.Number);
         }
 
         [Fact]

@@ -123,6 +123,10 @@ namespace Tests
             Assert.False(order.AssertTemperatureRange());
             Assert.Equal(new[] { 0, 200, 3, 200 }, new[] { order.AbsoluteTempMin, order.AbsoluteTempMax, order.TempDiffMin, order.TempDiffMax });
             Assert.EndsWith("test_temp5; ", order.TemperaturErrors);
+
+            Assert.True(order.RemoveArticle(device));
+            order.TempDiffMax = 150;
+            Assert.Equal(150, order.TempDiffMax);
         }
 
         [Fact]
@@ -191,7 +195,7 @@ namespace Tests
             ArticleDevice catalogDevice = OrderData.NewDevice();
             catalogDevice.PageList[0].Identifier = "Catalogue";
             List<KeyValuePair<string, object>> variants = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("4", catalogVariant) };
-            List<KeyValuePair<string, object>> devices = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("51000 Heat meter", catalogDevice) };
+            List<KeyValuePair<string, object>> devices = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("151000 Cold meter", OrderData.NewDevice()), new KeyValuePair<string, object>("51000 Heat meter", catalogDevice) };
 
             Device_SAP imported;
             string error, status;

@@ -89,6 +89,7 @@ namespace Tests
             Assert.Equal("%", Assert.IsType<nummer_pagetyp>(Page.createObject(percent, false)).Unit);
 
             Assert.Equal(new DateTime(2024, 3, 5), Create<datum_pagetyp>("5;1;1;02;00;Date;05.03.24;00;").Value);
+            Assert.Equal(new DateTime(2024, 3, 5), Create<datum_pagetyp>("5;1;1;02;00;Date;05.03.24;5;").Value);
 
             float_pagetyp flow = Create<float_pagetyp>("6;4;1;03;00;Flow;0.5;12.5;15;m3/h;");
             Assert.Equal(new[] { 0.5f, 15f, 15f }, new[] { flow.LowerLimit, flow.UpperLimit, flow.Value });
@@ -129,6 +130,8 @@ namespace Tests
             layer = Assert.IsType<layer_pagetyp>(Page.createObject(Telegram("3;2;1;06;00;Channel;2;M-Bus|Modbus|BACnet;1;"), true));
             Assert.Equal(new[] { "M-Bus", "Modbus", "BACnet" }, layer.LayerList);
             Assert.Equal("BACnet", layer.LayerIdentifier);
+            Assert.Equal(new object[] { "Channel", 6, Page.EnumLockLevel.Program }, new object[] { layer.Identifier, layer.Column, layer.LockLevel });
+            Assert.Equal(layer.LayerList, new layer_pagetyp(layer).LayerList);
 
             layer_pagetyp counted = new layer_pagetyp(Create<index_pagetyp>("3;2;1;0A;1F;Channels;0;3;1;"));
             Assert.Equal(new[] { 1, 4, 2 }, new[] { counted.LowerLimit, counted.UpperLimit, counted.Value });
@@ -168,7 +171,7 @@ namespace Tests
             uint a, b;
             Assert.True(counter_pagetyp.TryParse("123456789.1234", out a, out b));
             Assert.Equal(3456789u, a);
-            Assert.Equal(234u, b);
+            Assert.Equal(123u, b);
             Assert.True(counter_pagetyp.TryParse("12,5", out a, out b));
             Assert.Equal(new[] { 12u, 5u }, new[] { a, b });
             Assert.False(counter_pagetyp.TryParse(null, out a, out b));
@@ -177,6 +180,8 @@ namespace Tests
             Assert.Equal(3u, counter.AfterPointDigits);
             Assert.Equal("1.050;", counter.getMBusData());
             Assert.Equal("", counter.Format(""));
+            counter.MeterReading = "1.2345";
+            Assert.Equal("1.234;", counter.getMBusData());
         }
 
         [Fact]
@@ -268,6 +273,11 @@ namespace Tests
             Assert.Equal("MWh", linked.getLinkedMatrixUnit(pages, 0));
             linked.MatrixUnitCoordinates = new Point(3, 0);
             Assert.Equal("kW", linked.getLinkedMatrixUnit(pages, 0));
+            linked.MatrixUnitCoordinates = new Point(5, 5);
+            Assert.Equal("", linked.getLinkedMatrixUnit(pages, 0));
+            linked.MatrixUnitCoordinates = new Point(2, 0);
+            Assert.Equal("", linked.getLinkedMatrixUnit(pages, 0));
+            Assert.Equal("", linked.GetUnit(pages));
             linked.MatrixUnitCoordinates = new Point(1, 0);
             Page.GetPageFunction = (row, column, list) => { string error; return Page.GetCell(row, column, -1, list, out error); };
             try

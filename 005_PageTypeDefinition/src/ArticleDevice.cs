@@ -83,11 +83,11 @@ namespace PageTypeDefinition
         {
             this.m_Measure = other.m_Measure;
             this.m_Supply = other.m_Supply;
-            this.m_SwitchList = other.m_SwitchList;
+            this.m_SwitchList = (EnumSwitch[])other.m_SwitchList.Clone();
             this.m_Socket1 = other.m_Socket1;
             this.m_Socket2 = other.m_Socket2;
             this.m_Variant = other.m_Variant;
-            this.m_OptionList = other.m_OptionList;
+            this.m_OptionList = new Dictionary<uint, ArticleOption>(other.m_OptionList);
             this.BaseNumber = other.BaseNumber;
         }
 
@@ -547,6 +547,7 @@ namespace PageTypeDefinition
                 {
                     try { this.Variant = (ArticleVariant)this.Options.FirstOrDefault(option => option is ArticleVariant); }
                     catch (Exception) { }
+                    if (null != Variant) this.m_Articles.Add(Variant);
                 }
                 if (null != Socket_1) this.m_Articles.Add(Socket_1);
                 if (null != Socket_2) this.m_Articles.Add(Socket_2);
@@ -807,8 +808,8 @@ namespace PageTypeDefinition
                             if(1 < this.m_Socket2.PageList[0].PageList.Count) infopage.PageList = new List<Page>() { (1 < this.m_Socket2.PageList[0].PageList.Count) ? this.m_Socket2.PageList[0].PageList[1] : null };
                             break;
                         case ArticleCard.EnumCategoryCard.Output:
-                            if (95228 == this.m_Socket2.Number || 95229 == this.m_Socket2.Number)
-                                infopage.PageList = new List<Page>() { (2 < this.m_Socket2.PageList[0].PageList.Count) ? this.m_Socket2.PageList[0].PageList[2] : null };
+                            if ((95228 == this.m_Socket2.Number || 95229 == this.m_Socket2.Number) && 2 < this.m_Socket2.PageList[0].PageList.Count)
+                                infopage.PageList = new List<Page>() { this.m_Socket2.PageList[0].PageList[2] };
                             break;
                     }
                     break;

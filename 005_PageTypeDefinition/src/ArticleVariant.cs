@@ -56,7 +56,7 @@ namespace PageTypeDefinition
             // Put the pages in the right order! This is helpful for DIN073 and MBus devices
             thatPageList = thatPageList
                     .OrderBy(element =>
-                        element.Row * 1000 + element.Column
+                        element.Layer * 1000000 + element.Row * 1000 + element.Column
                     ).ToList();
 
             return thatPageList;

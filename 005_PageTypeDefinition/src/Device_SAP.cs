@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 
 using Serialization = PriroRio.XMLSerializer;
 using PriroRio;
@@ -232,10 +233,9 @@ namespace PageTypeDefinition
 
                 else if (null != Parameter.Variant && article.Number == Parameter.Variant.Number)
                 {
-                    // If the variant is not in the binding list, it stays set on Parameter, yet
-                    // the call still reports success.
-                    if (result = m_ArticleBindingList.Remove((Article)Parameter.Variant)) Parameter.Variant = null;
-                    else result = true;
+                    m_ArticleBindingList.Remove((Article)Parameter.Variant);
+                    Parameter.Variant = null;
+                    result = true;
                 }
 
                 else if (null != Parameter.Socket_1 && article.Number == Parameter.Socket_1.Number)
@@ -601,21 +601,20 @@ namespace PageTypeDefinition
 
                         #region Local Functions At Device Import
 
-                        // The three predicates match by substring, so an article number that
-                        // appears inside a longer key (e.g. 123 in "51234") also matches. The
-                        // lists are searched in order: devices, then fix devices, then box
-                        // devices.
+                        // The three predicates match the article number where it stands in the
+                        // key as a number of its own, so 123 does not match "51234". The lists
+                        // are searched in order: devices, then fix devices, then box devices.
                         bool articlePredicateDevice(KeyValuePair<string, object> item)
                         {
-                            return item.Key.Contains(articleNr.ToString());
+                            return Regex.IsMatch(item.Key, @"(?<!\d)" + articleNr.ToString() + @"(?!\d)");
                         }
                         bool articlePredicateDeviceFix(KeyValuePair<string, object> item)
                         {
-                            return item.Key.Contains(articleNr.ToString());
+                            return Regex.IsMatch(item.Key, @"(?<!\d)" + articleNr.ToString() + @"(?!\d)");
                         }
                         bool articlePredicateDeviceBox(KeyValuePair<string, object> item)
                         {
-                            return item.Key.Contains(articleNr.ToString());
+                            return Regex.IsMatch(item.Key, @"(?<!\d)" + articleNr.ToString() + @"(?!\d)");
                         }
 
                         #endregion Local Functions At Device Import
@@ -1303,9 +1302,8 @@ namespace PageTypeDefinition
                     TemperaturErrors += string.Format(string.Format("{0}; ", Resources.Text("Temperatur_6")), tempDiffMax, absoluteTempMax, absoluteTempMin);
                 }
 
-                // Parameter is read here without a null check, so with VerifyTemperatures on, a
-                // null Parameter makes this method and every temperature setter throw.
-                foreach (Article a in Parameter.ArticleList)
+                // Without a device article there are no verification options to check.
+                foreach (Article a in (null != Parameter) ? Parameter.ArticleList : new List<Article>())
                 {
                     if (a is ArticleOption)
                     {

@@ -526,7 +526,7 @@ namespace PageTypeDefinition
 		#endregion
 
 		/// <summary>
-		///		Info page field taken over by the copy constructor
+		///		Info page field, not read; InfoPage keeps its value in _infoPage
 		/// </summary>
 		private info_pagetyp m_InfoPage = null;
 
@@ -895,7 +895,7 @@ namespace PageTypeDefinition
 		{
 			this.m_DoNotWriteValueToDevice = other.m_DoNotWriteValueToDevice;
 			this.m_HasBeenChanged = other.m_HasBeenChanged;
-			this.m_InfoPage = other.m_InfoPage;
+			this._infoPage = other._infoPage;
 			this.m_LockLevel = other.m_LockLevel;
 			this.m_PageWrittenHandler = other.m_PageWrittenHandler;
 			this.m_ReadOnly = other.m_ReadOnly;
@@ -1094,6 +1094,11 @@ namespace PageTypeDefinition
 		}
 
 		/// <summary>
+		///		Unit links are followed this deep at most, so pages that link to each other end.
+		/// </summary>
+		private const int MaxUnitLinkLevel = 10;
+
+		/// <summary>
 		/// This method tries to return a linked unit .
 		/// 
 		/// Recourssion is only prevented by intLevel .
@@ -1113,19 +1118,17 @@ namespace PageTypeDefinition
 			}
 			else
 			{
-				if(!MatrixUnitCoordinates.Equals( Point.Empty ))
+				if(!MatrixUnitCoordinates.Equals( Point.Empty ) && intLevel < MaxUnitLinkLevel)
 				{
 					if(null != GetPageFunction)
 					{
-						// A lookup returning null throws NullReferenceException here, which is not
-						// caught. Although intLevel is incremented, nothing checks it, so a cycle
-						// of unit links recurses until the stack overflows.
-						strUnit = GetPageFunction( MatrixUnitCoordinates.Y, MatrixUnitCoordinates.X, arlSerachList ).getLinkedMatrixUnit( arlSerachList, ++intLevel );
+						// A link to no page gives no unit.
+						strUnit = GetPageFunction( MatrixUnitCoordinates.Y, MatrixUnitCoordinates.X, arlSerachList )?.getLinkedMatrixUnit( arlSerachList, ++intLevel ) ?? "";
 					}
 					else
 					{
 						string strMessage;
-						strUnit = GetCell( MatrixUnitCoordinates, -1, arlSerachList, out strMessage ).getLinkedMatrixUnit( arlSerachList, ++intLevel );
+						strUnit = GetCell( MatrixUnitCoordinates, -1, arlSerachList, out strMessage )?.getLinkedMatrixUnit( arlSerachList, ++intLevel ) ?? "";
 					}
 				}
 			}
@@ -1296,6 +1299,12 @@ namespace PageTypeDefinition
 
 			try
 			{
+				// Pages that link to each other end here with the unit of this page.
+				if ( MaxUnitLinkLevel <= level )
+				{
+					return strUnit;
+				}
+
 				// 1. check an active unit matrix link
 				if ( !page.MatrixUnitCoordinates.Equals( Point.Empty ) )
 				{

@@ -16,11 +16,11 @@ namespace PageTypeDefinition
             get { return m_MeterReading; }
             set
             {
-                // The digits after the first '.' or ',' set AfterPointDigits before Format pads B
-                // to that width. Example: "12.050" keeps 3 digits and is stored as 12, separator,
-                // 050.
+                // The digits after the first '.' or ',' set AfterPointDigits, at most 3, before
+                // Format pads B to that width. Example: "12.050" keeps 3 digits and is stored as 12,
+                // separator, 050.
                 String[] splittedValue = value.Split(new char[] { '.', ',' });
-                AfterPointDigits = (uint)((1 < splittedValue.Length) ? splittedValue[1].Length : 0); // First Digits after point are valid -> only one few later format
+                AfterPointDigits = (uint)((1 < splittedValue.Length) ? Math.Min(3, splittedValue[1].Length) : 0); // First Digits after point are valid -> only one few later format
                 // Format uses the installed UI culture's decimal separator, so the stored string
                 // may contain ','. TryParse accepts both separators.
                 m_MeterReading = Format(value);
@@ -179,14 +179,15 @@ namespace PageTypeDefinition
                         {
                             A = 0;
                         }
-                        if (!uint.TryParse(parts[1], out B)) // Input = " bla bla."    => B = 0;
+                        if (!uint.TryParse(parts[1].Substring(0, Math.Min(3, parts[1].Length)), out B)) // Input = " bla bla."    => B = 0;
                         {            //  ^^^^^^^^^^^^^^^^^^
                             B = 0;   //  Patch to simulate new AfterPointDigits by making float-two-after-point
                         }            // vvvvvvvvvvvvvvvvvvvv
                         break;       //     Input = "0.xx"    => B = [1...99], 
                 }                    //     Input = "0.xxx"   => B = [1...999]
-                // Overflow wraps without notice: A keeps its last 7 digits and B its last 3.
-                // Example: "123456789.1234" gives A 3456789 and B 234. Leading zeros of B are lost
+                // Overflow wraps without notice: A keeps its last 7 digits, and B is read from the
+                // first 3 digits after the point. Example: "123456789.1234" gives A 3456789 and
+                // B 123. Leading zeros of B are lost
                 // ("1.05" gives B 5), and Format restores them through AfterPointDigits.
                 A = A % 10000000; // Max: 10 million and 10 thousand
                 B = B % 1000;     //   == 7 (+1) digits: 99,999 999.999 (one digit suppressed far from point)

@@ -120,9 +120,8 @@ namespace PageTypeDefinition
                 {
                     string strDaysDiff = Encoding.Default.GetString(splittedData[7]);
                     // A '-' there makes the year be ignored: the date becomes the next occurrence
-                    // of that day and month. Substring throws when field 7 is shorter than 2
-                    // characters.
-                    if ('-' != strDaysDiff.Substring(strDaysDiff.Length - 2)[0])
+                    // of that day and month. A field 7 shorter than 2 characters has no '-' there.
+                    if (2 > strDaysDiff.Length || '-' != strDaysDiff.Substring(strDaysDiff.Length - 2)[0])
                     {
                         string strYear =  dateParts[2];
                         string strMonth = dateParts[1];
@@ -149,7 +148,7 @@ namespace PageTypeDefinition
                 }
                 else 
                 {
-                    throw new Exception("datum_pagetyp: Datum hat falsches Format:\n" + dateParts + "\n\n");
+                    throw new Exception("datum_pagetyp: Datum hat falsches Format:\n" + string.Join(".", dateParts) + "\n\n");
                 }                
             }
             else

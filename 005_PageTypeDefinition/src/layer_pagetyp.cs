@@ -54,6 +54,7 @@ namespace PageTypeDefinition
                 this.UpperLimit = ((PageTypeDefinition.index_pagetyp)original).UpperLimit + offset;
                 this.Value = ((PageTypeDefinition.index_pagetyp)original).Value + offset;
                 this.LowerLimit = ((PageTypeDefinition.index_pagetyp)original).LowerLimit + offset;
+                this.LayerList = (original as PageTypeDefinition.layer_pagetyp)?.LayerList;
             }
             else if (original is PageTypeDefinition.list_pagetyp)
             {
@@ -65,10 +66,12 @@ namespace PageTypeDefinition
         }
 
         /// <summary>
-        /// Expects at least nine semicolon-separated fields: field 7 holds the layer names
-        /// separated by '¢', field 8 a number counted back from the end of that list.
+        /// Expects at least nine semicolon-separated fields: fields 0 to 5 as for every page, field
+        /// 7 the layer names separated by '¢', field 8 a number counted back from the end of that
+        /// list.
         /// </summary>
         public layer_pagetyp(byte[] dataMBus)
+            : this(new info_pagetyp(dataMBus))
         {
             PageType = "LAYER_PAGE";
 

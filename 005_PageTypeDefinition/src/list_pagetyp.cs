@@ -225,6 +225,7 @@ namespace PageTypeDefinition
 			}
 			catch (Exception ex)
 			{
+				LastErrorMessage = ex.ToString();
 			}
 			return rv;
 		}
@@ -238,7 +239,7 @@ namespace PageTypeDefinition
 		{
 			string strValueInfo = base.ToString();
 			return strValueInfo + "\nList Index:\t" + this.Value.ToString()
-				+ " \nList entry:\t" + m_SubPageLists[this.Value].Identifier
+				+ " \nList entry:\t" + ((this.Value < m_SubPageLists.Count) ? m_SubPageLists[this.Value].Identifier : "")
 				+ " \nList Length:\t" + m_SubPageLists.Count.ToString();
 		}
 

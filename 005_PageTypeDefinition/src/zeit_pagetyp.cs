@@ -131,7 +131,7 @@ namespace PageTypeDefinition
                 }
                 else
                 {
-                    throw new Exception("zeit_pagetyp: Datum Zeittrennung ist falsch:\n" + timeParts + "\n\n");                                     
+                    throw new Exception("zeit_pagetyp: Datum Zeittrennung ist falsch:\n" + string.Join(":", timeParts) + "\n\n");                                     
                 }
             }
             else

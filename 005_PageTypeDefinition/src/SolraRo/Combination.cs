@@ -427,10 +427,10 @@ namespace SolraRo
 		public bool Save(string fileName)
 		{
 			bool result = false;
+			System.IO.StreamWriter sw = null;
 			try
 			{
-				// If writing throws, the writer is not closed in this path.
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName);
+				sw = new System.IO.StreamWriter(fileName);
 				int n = 0;
 				int line = 0;
 				string lineText = "";
@@ -477,6 +477,10 @@ namespace SolraRo
 				error.ToString();
 				LastErrorMessage = String.Format("Error - bool Combination::Save({1:d})\n{0}\n", error.ToString(), fileName);
 				result = false;
+			}
+			finally
+			{
+				if (null != sw) sw.Close();
 			}
 
 			return result;
