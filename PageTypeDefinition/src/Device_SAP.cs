@@ -9,15 +9,6 @@ using System.Text.RegularExpressions;
 using Serialization = PriroRio.XMLSerializer;
 using PriroRio;
 
-using Article = PageTypeDefinition.Article;
-using ArticleDevice = PageTypeDefinition.ArticleDevice;
-using ArticleFixDevice = PageTypeDefinition.ArticleFixDevice;
-using ArticleCopyDevice = PageTypeDefinition.ArticleCopyDevice;
-using ArticleBoxDevice = PageTypeDefinition.ArticleBoxDevice;
-using ArticleCard = PageTypeDefinition.ArticleCard;
-using ArticleOption = PageTypeDefinition.ArticleOption;
-using ArticleVariant = PageTypeDefinition.ArticleVariant;
-
 
 namespace PageTypeDefinition
 {
@@ -36,77 +27,25 @@ namespace PageTypeDefinition
 
         public delegate void LogEvent(string s);
 
-        private static PageTypeDefinition.Device_SAP.LogEvent m_Log;
         /// <summary>
-        /// Add and remove use a compare-exchange retry loop, so subscribers on different threads
-        /// can change the static list at the same time without losing an update.
+        /// A field-like event: subscribers on different threads can add and remove handlers at the
+        /// same time without losing an update.
         /// </summary>
-        public static event PageTypeDefinition.Device_SAP.LogEvent MyLog
-        {
-            add
-            {
-                PageTypeDefinition.Device_SAP.LogEvent log2;
-                PageTypeDefinition.Device_SAP.LogEvent log = m_Log;
-                do
-                {
-                    log2 = log;
-                    PageTypeDefinition.Device_SAP.LogEvent value2 = (PageTypeDefinition.Device_SAP.LogEvent)System.Delegate.Combine(log2, value);
-                    log = System.Threading.Interlocked.CompareExchange(ref m_Log, value2, log2);
-                } while ((object)log != log2);
-            }
-            remove
-            {
-                PageTypeDefinition.Device_SAP.LogEvent log2;
-                PageTypeDefinition.Device_SAP.LogEvent log = m_Log;
-                do
-                {
-                    log2 = log;
-                    PageTypeDefinition.Device_SAP.LogEvent value2 = (PageTypeDefinition.Device_SAP.LogEvent)System.Delegate.Remove(log2, value);
-                    log = System.Threading.Interlocked.CompareExchange(ref m_Log, value2, log2);
-                } while ((object)log != log2);
-            }
-        }
+        public static event LogEvent MyLog;
         /// <summary>
-        /// m_Log is read twice, so a handler removed on another thread between the check and the
+        /// MyLog is read twice, so a handler removed on another thread between the check and the
         /// call could make this throw.
         /// </summary>
         public static void Log(string s)
         {
-            if (null != m_Log) m_Log(s);
+            if (null != MyLog) MyLog(s);
         }
         #endregion Log
 
         #region Event ArticleListChanged
 
         public delegate void Event_ArticleListChanged(Device_SAP device, EventArgs args);
-        private Device_SAP.Event_ArticleListChanged m_EventArticleListChanged;
-        public event Device_SAP.Event_ArticleListChanged EventArticleListChanged
-        {
-            add
-            {
-                Device_SAP.Event_ArticleListChanged event_ArticleListChanged2;
-                Device_SAP.Event_ArticleListChanged event_ArticleListChanged = m_EventArticleListChanged;
-                do
-                {
-                    event_ArticleListChanged2 = event_ArticleListChanged;
-                    Device_SAP.Event_ArticleListChanged value2 = (Device_SAP.Event_ArticleListChanged)Delegate.Combine(event_ArticleListChanged2, value);
-                    event_ArticleListChanged = System.Threading.Interlocked.CompareExchange<Device_SAP.Event_ArticleListChanged>(ref m_EventArticleListChanged, value2, event_ArticleListChanged2);
-                }
-                while ((object)event_ArticleListChanged != event_ArticleListChanged2);
-            }
-            remove
-            {
-                Device_SAP.Event_ArticleListChanged event_ArticleListChanged2;
-                Device_SAP.Event_ArticleListChanged event_ArticleListChanged = m_EventArticleListChanged;
-                do
-                {
-                    event_ArticleListChanged2 = event_ArticleListChanged;
-                    Device_SAP.Event_ArticleListChanged value2 = (Device_SAP.Event_ArticleListChanged)Delegate.Remove(event_ArticleListChanged2, value);
-                    event_ArticleListChanged = System.Threading.Interlocked.CompareExchange<Device_SAP.Event_ArticleListChanged>(ref m_EventArticleListChanged, value2, event_ArticleListChanged2);
-                }
-                while ((object)event_ArticleListChanged != event_ArticleListChanged2);
-            }
-        }
+        public event Event_ArticleListChanged EventArticleListChanged;
         #endregion Event ArticleListChanged
 
         #region Member Variables
@@ -149,12 +88,12 @@ namespace PageTypeDefinition
         /// </summary>
         internal void Device_SAP_Constructor(IMatrix matrix, bool verifyTemperatures)
         {
-            AbsoluteTempMin = 0;
-            AbsoluteTempMax = 200;
+            AbsoluteTempMin = TEMPERATURE_AbsoluteMin;
+            AbsoluteTempMax = TEMPERATURE_AbsoluteMax;
             // Diff max starts at 190 rather than TEMPERATURE_DiffMaximum (200): with min 0 and max
             // 200, a value of 200 would just fit check 32, while 190 leaves 10 degrees of room.
             TempDiffMax = 190;
-            TempDiffMin = 3;
+            TempDiffMin = TEMPERATURE_DiffMinimum;
             m_MatrixInterface = matrix;
             VerifyTemperatures = verifyTemperatures;
         }
@@ -205,7 +144,7 @@ namespace PageTypeDefinition
                 }
             }
 
-            if (null != m_EventArticleListChanged) m_EventArticleListChanged(this, null);
+            if (null != EventArticleListChanged) EventArticleListChanged(this, null);
         }
         public bool RemoveArticle(Article article)
         {
@@ -233,7 +172,7 @@ namespace PageTypeDefinition
 
                 else if (null != Parameter.Variant && article.Number == Parameter.Variant.Number)
                 {
-                    m_ArticleBindingList.Remove((Article)Parameter.Variant);
+                    m_ArticleBindingList.Remove(Parameter.Variant);
                     Parameter.Variant = null;
                     result = true;
                 }
@@ -242,8 +181,8 @@ namespace PageTypeDefinition
                 {
                     ArticleCard card;
                     card = Parameter.Socket_2;
-                    m_ArticleBindingList.Remove((Article)Parameter.Socket_1);
-                    if (null != Parameter.Socket_2) m_ArticleBindingList.Remove((Article)Parameter.Socket_2);
+                    m_ArticleBindingList.Remove(Parameter.Socket_1);
+                    if (null != Parameter.Socket_2) m_ArticleBindingList.Remove(Parameter.Socket_2);
                     Parameter.Socket_1 = null;
                     Parameter.Socket_2 = null;
                     // AddArticle(ArticleCard) ignores a null card, so removing the only mounted
@@ -256,8 +195,8 @@ namespace PageTypeDefinition
                 {
                     ArticleCard card;
                     card = Parameter.Socket_1;
-                    if (null != Parameter.Socket_1) m_ArticleBindingList.Remove((Article)Parameter.Socket_1);
-                    m_ArticleBindingList.Remove((Article)Parameter.Socket_2);
+                    if (null != Parameter.Socket_1) m_ArticleBindingList.Remove(Parameter.Socket_1);
+                    m_ArticleBindingList.Remove(Parameter.Socket_2);
                     Parameter.Socket_1 = null;
                     Parameter.Socket_2 = null;
                     AddArticle(card);
@@ -774,9 +713,8 @@ namespace PageTypeDefinition
         {
             if (null != Parameter.Socket_1)
             {
-                foreach (var page in Parameter.Socket_1.PageList)
+                foreach (Page p in Parameter.Socket_1.PageList)
                 {
-                    Page p = page as Page;
                     if (null != p) if (p is info_pagetyp && LayerDependsOnSocket((info_pagetyp)p))
                     {
                         info_pagetyp info = ((info_pagetyp)p);
@@ -789,9 +727,8 @@ namespace PageTypeDefinition
 
             if (null != Parameter.Socket_2)
             {
-                foreach (var page in Parameter.Socket_2.PageList)
+                foreach (Page p in Parameter.Socket_2.PageList)
                 {
-                    Page p = page as Page;
                     if (null != p) if (p is info_pagetyp && LayerDependsOnSocket((info_pagetyp)p))
                     {
                         info_pagetyp info = ((info_pagetyp)p);
@@ -807,13 +744,13 @@ namespace PageTypeDefinition
             bool answer = false;
 
             answer = (
-                       (11000 == infoPage.VirtualCell_ID)
-                    || (12000 == infoPage.VirtualCell_ID)
-                    || (13000 == infoPage.VirtualCell_ID)
-                    || (14000 == infoPage.VirtualCell_ID)
-                    || ( 7000 == infoPage.VirtualCell_ID)
-                    || ( 8000 == infoPage.VirtualCell_ID)
-                    || ( 9000 == infoPage.VirtualCell_ID)
+                       ((int)Page.EnumPages.MBus == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.Modbus == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.N2Open == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.BacNet == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.Inputs == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.Outputs == infoPage.VirtualCell_ID)
+                    || ((int)Page.EnumPages.I_Out == infoPage.VirtualCell_ID)
                 );
 
             return answer;
@@ -991,19 +928,18 @@ namespace PageTypeDefinition
                         Parameter.Socket_1 = socket_1;
                         if (null != Parameter.Socket_1)
                         {
-                            foreach (var page in Parameter.Socket_1.PageList)
+                            foreach (Page pagetype in Parameter.Socket_1.PageList)
                             {
-                                Page pagetype = page as Page;
                                 if (null != pagetype) if (pagetype is info_pagetyp && null != pagetype.LayerPage)
                                     {
                                         // Pages with these cell IDs are put on the layer that
                                         // matches the socket: layer 0 with the lower limit for
                                         // socket 1, layer 1 with lower limit + 1 for socket 2. A
                                         // card moved between sockets is renumbered here.
-                                        if (11000 == pagetype.VirtualCell_ID ||
-                                            12000 == pagetype.VirtualCell_ID ||
-                                            13000 == pagetype.VirtualCell_ID ||
-                                            14000 == pagetype.VirtualCell_ID)
+                                        if ((int)Page.EnumPages.MBus == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.Modbus == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.N2Open == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.BacNet == pagetype.VirtualCell_ID)
                                         {
                                             pagetype.LayerPage.Layer = 0;
                                             pagetype.LayerPage.Value = pagetype.LayerPage.LowerLimit;
@@ -1015,15 +951,14 @@ namespace PageTypeDefinition
                         Parameter.Socket_2 = socket_2;
                         if (null != Parameter.Socket_2)
                         {
-                            foreach (var page in Parameter.Socket_2.PageList)
+                            foreach (Page pagetype in Parameter.Socket_2.PageList)
                             {
-                                Page pagetype = page as Page;
                                 if (null != pagetype) if (pagetype is info_pagetyp && null != pagetype.LayerPage)
                                     {
-                                        if (11000 == pagetype.VirtualCell_ID ||
-                                            12000 == pagetype.VirtualCell_ID ||
-                                            13000 == pagetype.VirtualCell_ID ||
-                                            14000 == pagetype.VirtualCell_ID)
+                                        if ((int)Page.EnumPages.MBus == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.Modbus == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.N2Open == pagetype.VirtualCell_ID ||
+                                            (int)Page.EnumPages.BacNet == pagetype.VirtualCell_ID)
                                         {
                                             pagetype.LayerPage.Layer = 1;
                                             pagetype.LayerPage.Value = pagetype.LayerPage.LowerLimit + 1;
@@ -1058,7 +993,7 @@ namespace PageTypeDefinition
 
                     foreach (Page page in article.PageList)
                     {
-                        if (page is info_pagetyp && null != page.LayerPage && 11000 == page.VirtualCell_ID && null != MatrixInterface)
+                        if (page is info_pagetyp && null != page.LayerPage && (int)Page.EnumPages.MBus == page.VirtualCell_ID && null != MatrixInterface)
                         {
                             if (MatrixInterface.GetMBusSecondaryCell(out row, out column))
                             {
@@ -1279,7 +1214,7 @@ namespace PageTypeDefinition
                     errorCode |= 2;
                     TemperaturErrors += string.Format(string.Format("{0}; ", Resources.Text("Temperatur_2")), absoluteTempMin, absoluteTempMax);
                 }
-                if (200 < absoluteTempMax)
+                if (TEMPERATURE_AbsoluteMax < absoluteTempMax)
                 {
                     errorCode |= 4;
                     TemperaturErrors += string.Format(string.Format("{0}; ", Resources.Text("Temperatur_3")), absoluteTempMax);
@@ -1313,7 +1248,7 @@ namespace PageTypeDefinition
                         // because of the break below.
                         if (ArticleOption.EnumCategoryOption.Verification == option.Category && 50000 <= option.Number)
                         {
-                            if (0 > absoluteTempMin || 200 < absoluteTempMax || 3 > tempDiffMin || 200 < tempDiffMin)
+                            if (TEMPERATURE_AbsoluteMin > absoluteTempMin || TEMPERATURE_AbsoluteMax < absoluteTempMax || TEMPERATURE_DiffMinimum > tempDiffMin || TEMPERATURE_DiffMaximum < tempDiffMin)
                             {
                                 errorCode |= (64);
                                 TemperaturErrors += string.Format(string.Format("{0}; ", Resources.Text("Temperatur_7")), option.ShortName);
@@ -1336,13 +1271,13 @@ namespace PageTypeDefinition
 
             if (!result)
             {
-                m_AbsoluteTempMin = 0;
+                m_AbsoluteTempMin = TEMPERATURE_AbsoluteMin;
                 OnPropertyChanged<int>(() => AbsoluteTempMin);
-                m_AbsoluteTempMax = 200;
+                m_AbsoluteTempMax = TEMPERATURE_AbsoluteMax;
                 OnPropertyChanged<int>(() => AbsoluteTempMax);
-                m_TempDiffMin = 3;
+                m_TempDiffMin = TEMPERATURE_DiffMinimum;
                 OnPropertyChanged<int>(() => TempDiffMin);
-                m_TempDiffMax = 200;
+                m_TempDiffMax = TEMPERATURE_DiffMaximum;
                 OnPropertyChanged<int>(() => TempDiffMax);
                 // The message is built after the reset, so it reports the default values, not the
                 // values that failed.
