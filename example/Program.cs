@@ -16,9 +16,9 @@ namespace Example
         {
         }
 
-        public void addEntry(EventData fifFileInfo)
+        public void addEntry(EventData evdEventData)
         {
-            Console.WriteLine(fifFileInfo.ToString());
+            Console.WriteLine(evdEventData.ToString());
         }
 
         public void CloseChannel()

@@ -12,7 +12,7 @@ namespace Tests
 
         public void OpenChannel() { Open = true; }
 
-        public void addEntry(EventData fifFileInfo) { Received.Add(fifFileInfo); }
+        public void addEntry(EventData evdEventData) { Received.Add(evdEventData); }
 
         public void CloseChannel() { Open = false; }
 

@@ -20,7 +20,7 @@ namespace Tests
 
         public void OpenChannel() { }
 
-        public void addEntry(EventData fifFileInfo) { Events.Add(fifFileInfo.Message); }
+        public void addEntry(EventData evdEventData) { Events.Add(evdEventData.Message); }
 
         public void CloseChannel() { }
 

@@ -24,14 +24,14 @@ namespace Maintenance
 
             // The true argument asks for file and line information. Without debug symbols
             // GetFileName returns null and GetFileLineNumber returns 0.
-            StackTrace strAufrufer = new StackTrace(true);
+            StackTrace stkAufrufer = new StackTrace(true);
 
-            if (strAufrufer.FrameCount > 1)
+            if (stkAufrufer.FrameCount > 1)
             {
                 // Frame 0 is this method itself and frame 1 is its direct caller, so the recorded
                 // location is where getEventData was called. Calling it through another helper
                 // would record that helper instead.
-                StackFrame sfDaten = strAufrufer.GetFrame(1);
+                StackFrame sfDaten = stkAufrufer.GetFrame(1);
 
                 retVal.FileName = sfDaten.GetFileName();
                 retVal.LineNumber = sfDaten.GetFileLineNumber().ToString();

@@ -200,8 +200,8 @@ namespace Maintenance
         /// <summary>
         /// adds a EventData object to the EventManager and forwards it as needed.
         /// </summary>
-        /// <param name="fifFileInfo">The Event data to process.</param>
-        public void addEntry(EventData fifFileInfo)
+        /// <param name="evdEventData">The Event data to process.</param>
+        public void addEntry(EventData evdEventData)
         {
             
 
@@ -211,7 +211,7 @@ namespace Maintenance
             // the channels are fed after the lock is released.
             lock (_objSyncRoot)
             {
-                dictionaryEntriesChanged = provideInformationForDictionary(fifFileInfo);
+                dictionaryEntriesChanged = provideInformationForDictionary(evdEventData);
 
                 if (dictionaryEntriesChanged && _emcControl != null)
                 {
@@ -223,7 +223,7 @@ namespace Maintenance
 
             }
 
-            provideInformationForPipes(fifFileInfo);
+            provideInformationForPipes(evdEventData);
 
 
 
@@ -234,23 +234,23 @@ namespace Maintenance
         /// <summary>
         /// This methode adds and removes events from the ImportantEventDictonary.
         /// </summary>
-        /// <param name="fifFileInfo">The event to process.</param>
+        /// <param name="evdEventData">The event to process.</param>
         /// <returns>True, if the dictonary was updated, false otherwise</returns>
-        private bool provideInformationForDictionary(EventData fifFileInfo)
+        private bool provideInformationForDictionary(EventData evdEventData)
         {
             bool retVal = false;
 
             //Remove resolved events.
-            if (_arlImportantEvents.Contains(fifFileInfo))
+            if (_arlImportantEvents.Contains(evdEventData))
             {
-                _arlImportantEvents.Remove(fifFileInfo);
+                _arlImportantEvents.Remove(evdEventData);
                 retVal = true;
             }
 
             //Add ERROR and WARNING events.
-            if (!_arlImportantEvents.Contains(fifFileInfo) && (fifFileInfo.EventDataType > EventType.INFO))
+            if (!_arlImportantEvents.Contains(evdEventData) && (evdEventData.EventDataType > EventType.INFO))
             {
-                _arlImportantEvents.Add(fifFileInfo);
+                _arlImportantEvents.Add(evdEventData);
                 retVal = true;
             }
 
@@ -261,8 +261,8 @@ namespace Maintenance
         /// Provides information to the logging channels like Logfile, Emaillogging, Eventlogging etc. 
         /// so the information will be forwarded adn stored.
         /// </summary>
-        /// <param name="fifFileInfo">The event that should be logged.</param>
-        private void provideInformationForPipes(EventData fifFileInfo)
+        /// <param name="evdEventData">The event that should be logged.</param>
+        private void provideInformationForPipes(EventData evdEventData)
         {
             // The channels are fed from a copy, so another thread may add or remove one meanwhile.
             IOutPutChannel[] pipes;
@@ -273,13 +273,13 @@ namespace Maintenance
                 {
 
                     //For every Pipe check, if EventTypeMask and EventGroupMask are transfering the data.
-                    if (((fifFileInfo.EventDataType & _evtEventTypeMask) == fifFileInfo.EventDataType) &&
-                        ((fifFileInfo.EventDataGroupType & _intEventGroupMask) == fifFileInfo.EventDataGroupType)
+                    if (((evdEventData.EventDataType & _evtEventTypeMask) == evdEventData.EventDataType) &&
+                        ((evdEventData.EventDataGroupType & _intEventGroupMask) == evdEventData.EventDataGroupType)
                         )
                     {
                        // Exceptions from a single channel are swallowed so that one failing
                        // channel cannot stop delivery to the others or reach the caller.
-                       opcPipe.addEntry(fifFileInfo);
+                       opcPipe.addEntry(evdEventData);
                     }
                 }
                 catch (Exception) { }

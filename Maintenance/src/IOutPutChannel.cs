@@ -14,8 +14,8 @@ namespace Maintenance
         /// <summary>
         /// This methode adds the EventData to the channel.
         /// </summary>
-        /// <param name="fifFileInfo">The event data.</param>
-        void addEntry(EventData fifFileInfo);
+        /// <param name="evdEventData">The event data.</param>
+        void addEntry(EventData evdEventData);
 
         /// <summary>
         /// This methode closes the channel and cleans up.

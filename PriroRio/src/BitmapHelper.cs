@@ -152,7 +152,7 @@ namespace PriroRio
 
             // Calculate color offset
             int intImageBytesPerPixel = 3;
-            int flip;
+            int offset;
 
 
             // Bytes per pixel, needed to step along a row. Indexed and other unlisted formats are
@@ -207,14 +207,14 @@ namespace PriroRio
                     // Offset of this pixel's first byte, found by row stride rather than width
                     // times size, because rows may be padded. Example: stride 300, x 10, 3 bytes
                     // per pixel, y 2 gives 2*300 + 30 = 630.
-                    flip = y * bmd.Stride + x * intImageBytesPerPixel;
+                    offset = y * bmd.Stride + x * intImageBytesPerPixel;
 
                     // GDI+ stores 24 and 32 bit pixels as blue, green, red in memory, so byte +2
                     // is red and byte +0 is blue. For the 2, 6 and 8 byte formats the three bytes
                     // are read the same way.
-                    Color c = Color.FromArgb(Marshal.ReadByte(bmd.Scan0, flip + 2),
-                                             Marshal.ReadByte(bmd.Scan0, flip + 1),
-                                             Marshal.ReadByte(bmd.Scan0, flip));
+                    Color c = Color.FromArgb(Marshal.ReadByte(bmd.Scan0, offset + 2),
+                                             Marshal.ReadByte(bmd.Scan0, offset + 1),
+                                             Marshal.ReadByte(bmd.Scan0, offset));
 
                     // Only bright pixels are written, as set bits. Every other pixel keeps the bit
                     // the new bitmap was created with.
@@ -237,8 +237,8 @@ namespace PriroRio
         {
             // Eight pixels share one byte in a 1bpp row. Example: x 13 is byte 13 >> 3 = 1 of the
             // row, and the mask is 0x80 >> 5 = 0x04.
-            int flip = intY * bmd1bppImageAttribute.Stride + (intX >> 3);
-            byte c = Marshal.ReadByte(bmd1bppImageAttribute.Scan0, flip);
+            int offset = intY * bmd1bppImageAttribute.Stride + (intX >> 3);
+            byte c = Marshal.ReadByte(bmd1bppImageAttribute.Scan0, offset);
             // The leftmost pixel of each byte is the most significant bit, so the mask shifts down
             // from 0x80.
             byte mask = (byte)(0x80 >> (intX & 0x7));
@@ -250,7 +250,7 @@ namespace PriroRio
 
             // A read, modify and write of the whole byte keeps the other seven pixels in that byte
             // unchanged.
-            Marshal.WriteByte(bmd1bppImageAttribute.Scan0, flip, c);
+            Marshal.WriteByte(bmd1bppImageAttribute.Scan0, offset, c);
         }
 
     } // public static class BitmapHelper

@@ -24,11 +24,11 @@ namespace PriroRio
 			{
 				throw new ArgumentNullException("selectorExpression is NULL in NotifyPropertyChangedControl.OnPropertyChanged<T>(Expression<Func<T>> selectorExpression)");
 			}
-			if (null == ((MemberExpression)(object)selectorExpression.Body))
+			if (null == ((MemberExpression)selectorExpression.Body))
 			{
 				throw new ArgumentException("The body must be a member expression");
 			}
-			OnPropertyChanged(((MemberExpression)(object)selectorExpression.Body).Member.Name);
+			OnPropertyChanged(((MemberExpression)selectorExpression.Body).Member.Name);
 		}
 		/// <summary>
 		/// Returns true only when the value changed, and equal values raise no event. The field is

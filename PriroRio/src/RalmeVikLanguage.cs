@@ -53,7 +53,7 @@ namespace PriroRio
 
                     // A new resource manager is created on every call. The resource base name is
                     // the assembly name plus the namespace of this class.
-                    ResourceManager rm = rm = new ResourceManager(strSource, Assembly.GetExecutingAssembly());
+                    ResourceManager rm = new ResourceManager(strSource, Assembly.GetExecutingAssembly());
 
                     // Keys are looked up in upper case and trimmed, so ids that differ only in
                     // case or surrounding spaces find the same text.

@@ -22,8 +22,8 @@ namespace PriroRio
 		{
 			try
 			{
-				XmlSerializer xmlSerializer = new XmlSerializer(typeof(TKey));
-				XmlSerializer xmlSerializer2 = new XmlSerializer(typeof(TValue));
+				XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+				XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
 				// The flag must be read before Read() moves past the start tag, because an empty
 				// <dictionary/> has no end element to consume.
 				bool isEmptyElement = reader.IsEmptyElement;
@@ -36,14 +36,14 @@ namespace PriroRio
 				{
 					reader.ReadStartElement("item");
 					reader.ReadStartElement("key");
-					TKey tkey = (TKey)((object)xmlSerializer.Deserialize(reader));
+					TKey key = (TKey)keySerializer.Deserialize(reader);
 					reader.ReadEndElement();
 					reader.ReadStartElement("value");
-					TValue tvalue = (TValue)((object)xmlSerializer2.Deserialize(reader));
+					TValue value = (TValue)valueSerializer.Deserialize(reader);
 					reader.ReadEndElement();
 					// A duplicate key throws here and the catch passes it on, like any other
 					// malformed item.
-					base.Add(tkey, tvalue);
+					base.Add(key, value);
 					reader.ReadEndElement();
 					// This skips whitespace so the loop test sees either the next item or the
 					// closing tag.
@@ -61,17 +61,17 @@ namespace PriroRio
 		{
 			try
 			{
-				XmlSerializer xmlSerializer = new XmlSerializer(typeof(TKey));
-				XmlSerializer xmlSerializer2 = new XmlSerializer(typeof(TValue));
-				foreach (TKey tkey in base.Keys)
+				XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+				XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
+				foreach (TKey key in base.Keys)
 				{
 					writer.WriteStartElement("item");
 					writer.WriteStartElement("key");
-					xmlSerializer.Serialize(writer, tkey);
+					keySerializer.Serialize(writer, key);
 					writer.WriteEndElement();
 					writer.WriteStartElement("value");
-					TValue tvalue = base[tkey];
-					xmlSerializer2.Serialize(writer, tvalue);
+					TValue value = base[key];
+					valueSerializer.Serialize(writer, value);
 					writer.WriteEndElement();
 					writer.WriteEndElement();
 				}

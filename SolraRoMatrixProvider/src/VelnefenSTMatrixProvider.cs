@@ -645,7 +645,7 @@ namespace SolraRoMatrixProvider {
                                               string strPageTypeNameStart,
                                               char chrPageTypeNameEndChar,
                                               char chrPageNameEndChar,
-                                              char chrPagEndChar,
+                                              char chrPageEndChar,
                                               string strTrimSignList,
                                               string[] strRemoveStringList
                                               ) {
@@ -653,9 +653,7 @@ namespace SolraRoMatrixProvider {
             Dictionary<string, Page> dcyPageList = new Dictionary<string, Page>();
             PageProcessingStatus enmPageProcessingStatus = PageProcessingStatus.FindPageTypeNameStart;
             StringBuilder bdrString = new StringBuilder(50);// 50 is an arbitrary start value.
-            // Despite the name, this holds the start sequence that precedes a page type name, not
-            // trim characters.
-            char[] strTrimSignListStart = strPageTypeNameStart.ToCharArray();
+            char[] chrPageTypeNameStart = strPageTypeNameStart.ToCharArray();
             char[] chrTrimSignList = strTrimSignList.ToCharArray();
             string strPageType = "";
             string strPage = "";
@@ -675,14 +673,14 @@ namespace SolraRoMatrixProvider {
                         // Find page type name.
                         case PageProcessingStatus.FindPageTypeNameStart:
                             // Same start-sequence matching with retry as the other scanners.
-                            if ((char)intChar == strTrimSignListStart[intListIndex]) {
+                            if ((char)intChar == chrPageTypeNameStart[intListIndex]) {
                                 intListIndex++;
-                                if (intListIndex == strTrimSignListStart.Length) {
+                                if (intListIndex == chrPageTypeNameStart.Length) {
                                     enmPageProcessingStatus = PageProcessingStatus.FindPageTypeNameEnd;
                                 }
                             }else{
                                 intListIndex = 0;
-                                if ((char)intChar == strTrimSignListStart[intListIndex]) {
+                                if ((char)intChar == chrPageTypeNameStart[intListIndex]) {
                                     intListIndex++;
                                 }
                             }
@@ -722,9 +720,9 @@ namespace SolraRoMatrixProvider {
 
                         // Collect all data for a page.
                         case PageProcessingStatus.FindPageEnd:
-                            // The body runs up to the first chrPagEndChar, so a body with that
+                            // The body runs up to the first chrPageEndChar, so a body with that
                             // character inside is cut short there.
-                            if ((char)intChar == chrPagEndChar) {
+                            if ((char)intChar == chrPageEndChar) {
                                // Add throws if the same page name occurs twice.
                                dcyPageList.Add(strPage, this.getSpecificPageInstance(strPageType, bdrString.ToString(), fwsFirmwareSettings));
                                // Resets the start-sequence match so the next definition is
@@ -875,12 +873,12 @@ namespace SolraRoMatrixProvider {
         protected virtual string[] getDictionaryValue(Dictionary<string, string> dcyData,
                                                         string[] strIdentifierList
                                                         ) {
-            List<string> dcyData1 = new List<string>(5);
+            List<string> arlValues = new List<string>(5);
             foreach (string strIdentifier in strIdentifierList) {
-                dcyData1.Add(this.getDictionaryValue(dcyData, strIdentifier));
+                arlValues.Add(this.getDictionaryValue(dcyData, strIdentifier));
             }
 
-            return dcyData1.ToArray();
+            return arlValues.ToArray();
         }
 
         /// <summary>
@@ -892,7 +890,7 @@ namespace SolraRoMatrixProvider {
                                                         Dictionary<string, string> dcyData,
                                                         string[] strIdentifierList
                                                         ) {
-            List<string> dcyData1 = new List<string>(20);
+            List<string> arlValues = new List<string>(20);
             string strPreText, strUnitText;
             UnitTable utbTemp;
 
@@ -900,11 +898,11 @@ namespace SolraRoMatrixProvider {
                 if (dcyUnitTable.TryGetValue(strIdentifier, out utbTemp)) {
                     strPreText = this.getDictionaryValue(dcyData, utbTemp.strPreText);
                     strUnitText = this.getDictionaryValue(dcyData, utbTemp.strUnitText);
-                    dcyData1.Add(strPreText + " " + strUnitText);
+                    arlValues.Add(strPreText + " " + strUnitText);
                 }
             }
 
-            return dcyData1.ToArray();
+            return arlValues.ToArray();
         }
 
         /// <summary>
@@ -920,7 +918,7 @@ namespace SolraRoMatrixProvider {
                 // A leading '+' is removed before evaluation, and the result is parsed with the
                 // invariant culture after the same comma replacement.
                 fltValue = float.Parse(new NCalc.Expression(
-                                            ((strResultLocal.Length > 0 && strResultLocal[0] == '+') ? strResultLocal.Remove(0, 1) : strResultLocal).ToString()
+                                            (strResultLocal.Length > 0 && strResultLocal[0] == '+') ? strResultLocal.Remove(0, 1) : strResultLocal
                                         ).Evaluate().ToString().Replace(",", "."),
                                         NumberStyles.Float,
                                         CultureInfo.InvariantCulture.NumberFormat);
