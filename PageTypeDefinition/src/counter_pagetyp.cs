@@ -32,7 +32,7 @@ namespace PageTypeDefinition
             set { MeterReading = value; }
         }
 
-        private string m_HighSolutionRest = ""; public string HighResolutionRest { get { return m_HighSolutionRest; } set { m_HighSolutionRest = value; } }
+        private string m_HighResolutionRest = ""; public string HighResolutionRest { get { return m_HighResolutionRest; } set { m_HighResolutionRest = value; } }
         /// <summary>
         /// Not serialized. It is rebuilt whenever MeterReading is assigned, including during
         /// deserialization.

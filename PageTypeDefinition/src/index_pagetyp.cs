@@ -24,7 +24,7 @@ namespace PageTypeDefinition
 			// Fields are separated by ';'. Fields 0 to 5 are for the base page, and fields 6, 7
 			// and 8 hold the lower limit, upper limit and value. With fewer than 9 fields the
 			// constructor throws.
-			List<byte[]> list = splitArray(dataMBus, (int)';');
+			List<byte[]> list = splitArray(dataMBus, (byte)';');
 			if (6 + 3 <= list.Count)
 			{
 				// The limits are set before the value so that the value is clamped against limits
@@ -97,8 +97,7 @@ namespace PageTypeDefinition
 
 		public override string ToString()
 		{
-			string text = base.ToString();
-			return string.Concat(text, 
+			return string.Concat(base.ToString(), 
 				"\nLower limit:\t", LowerLimit.ToString(),
 				"\nUpper limit:\t", UpperLimit.ToString(),
 				"\nValue:\t", Value.ToString()
@@ -108,8 +107,7 @@ namespace PageTypeDefinition
 		public override string getMBusData()
 		{
 			// Only the value is written back, followed by ';'. The limits are not written.
-			string text = Value.ToString() + ";";
-			return text;
+			return Value.ToString() + ";";
 		}
 
 		public override Type ValueType { get { return typeof(int); } }

@@ -49,7 +49,6 @@ namespace PageTypeDefinition
             {
                 if (other != null && GetType().Equals(other.GetType()))
                 {
-                    info_pagetyp cast = (info_pagetyp)other;
                     thatResult = true;
                 }
             }

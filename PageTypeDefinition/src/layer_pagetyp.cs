@@ -44,24 +44,24 @@ namespace PageTypeDefinition
 
             int offset = 1;
 
-            if (original is PageTypeDefinition.layer_pagetyp)
+            if (original is layer_pagetyp)
             {
                 offset = 0;
             }
 
-            if (original is PageTypeDefinition.index_pagetyp)
+            if (original is index_pagetyp)
             {
-                this.UpperLimit = ((PageTypeDefinition.index_pagetyp)original).UpperLimit + offset;
-                this.Value = ((PageTypeDefinition.index_pagetyp)original).Value + offset;
-                this.LowerLimit = ((PageTypeDefinition.index_pagetyp)original).LowerLimit + offset;
-                this.LayerList = (original as PageTypeDefinition.layer_pagetyp)?.LayerList;
+                this.UpperLimit = ((index_pagetyp)original).UpperLimit + offset;
+                this.Value = ((index_pagetyp)original).Value + offset;
+                this.LowerLimit = ((index_pagetyp)original).LowerLimit + offset;
+                this.LayerList = (original as layer_pagetyp)?.LayerList;
             }
-            else if (original is PageTypeDefinition.list_pagetyp)
+            else if (original is list_pagetyp)
             {
-                this.UpperLimit = ((PageTypeDefinition.list_pagetyp)original).IdentifierList.Length - 1;
-                this.Value = ((PageTypeDefinition.list_pagetyp)original).Value;
+                this.UpperLimit = ((list_pagetyp)original).IdentifierList.Length - 1;
+                this.Value = ((list_pagetyp)original).Value;
                 this.LowerLimit = 0;
-                this.LayerList = ((PageTypeDefinition.list_pagetyp)original).IdentifierList;
+                this.LayerList = ((list_pagetyp)original).IdentifierList;
             }
         }
 

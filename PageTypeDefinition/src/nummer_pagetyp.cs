@@ -13,8 +13,7 @@ namespace PageTypeDefinition
 	{
 		public override string ToString()
 		{
-			string text = base.ToString();
-			return string.Concat(text, 
+			return string.Concat(base.ToString(), 
 				"\nLower limit:\t", LowerLimit.ToString(),
 				"\nUpper limit:\t", UpperLimit.ToString(),
 				"\nValue:\t", Value.ToString()
@@ -28,7 +27,7 @@ namespace PageTypeDefinition
 		{
 			// The base constructor has already parsed the limits and the value. At least 10 fields
 			// are needed here.
-			List<byte[]> list = splitArray(dataMBus, (int)';');
+			List<byte[]> list = splitArray(dataMBus, (byte)';');
 			if (6 + 4 <= list.Count)
 			{
 				// The device writes percent as "°/o", and this replaces it with "%" for display.
