@@ -436,16 +436,12 @@ namespace PageTypeDefinition
             {
                 ArticleOption[] Array = new ArticleOption[this.m_OptionList.Count];
                 List<ArticleOption> specialInfoSetOptionlist = new List<ArticleOption>();
-                // This local string shadows System.Diagnostics.Debug inside the getter; it only
-                // collects option numbers and is never written out.
-                string Debug = ""; int index = 0; bool specialInfo = false;
+                int index = 0; bool specialInfo = false;
                 foreach (KeyValuePair<uint, ArticleOption> pair in this.m_OptionList)
                 {
                     // Example: SpecialInfo 2 has bit 0 clear and goes to the front, SpecialInfo 3
                     // has it set and goes to the back.
                     specialInfo = 0 < (pair.Value.SpecialInfo & 1);
-                    if (0 == Debug.Length) { if (!specialInfo) Debug += pair.Value.Number.ToString(); }
-                    else { if(!specialInfo) Debug += String.Format(", {0}", pair.Value.Number.ToString()); }
 
                     if (!specialInfo)
                         Array[index++] = pair.Value;
@@ -455,7 +451,6 @@ namespace PageTypeDefinition
 
                 foreach(ArticleOption option in specialInfoSetOptionlist)
                 {
-                    if (0 == Debug.Length) Debug += option.Number.ToString(); else Debug += String.Format(", {0}", option.Number.ToString());
                     Array[index++] = option;
                 }
                 return Array;
