@@ -71,11 +71,8 @@ namespace PageTypeDefinition
             List<Page> thatPageList = targetPages;
             Boolean bPageNotfound = true;
 
-            List<Page> pg;
             foreach (Page targetPage in targetPages)
             {
-                pg = targetPage.PageList;
-
                 if (targetPage.Row == source.Row && targetPage.Column == source.Column && targetPage.Layer == source.Layer)
                 {
                     bPageNotfound = false;

@@ -623,7 +623,7 @@ namespace PageTypeDefinition
 		/// </summary>
 		public EnumLockLevel LockLevel
 		{
-			get { return (EnumLockLevel)m_LockLevel; }
+			get { return m_LockLevel; }
 			set { m_LockLevel = value; }
 		}
 
@@ -637,7 +637,7 @@ namespace PageTypeDefinition
 		/// </summary>
 		public int CurrentLocklevel
 		{
-			get { return (Int32)m_CurrentLocklevel; }
+			get { return m_CurrentLocklevel; }
 			set { m_CurrentLocklevel = value; }
 		}
 
@@ -921,11 +921,11 @@ namespace PageTypeDefinition
 
 		public Page(byte[] dataMBus)
 		{
-			// The telegram is split on byte 59 (';'); fields 1 to 5 are lock level, current lock
+			// The telegram is split on ';'; fields 1 to 5 are lock level, current lock
 			// level, column, row and identifier, and field 0 is the type byte that createObject
 			// switches on. Fewer than six fields throws, so createObject returns null and records
 			// the exception in LastError.
-			List<byte[]> arlbtyTemp = splitArray(dataMBus, 59);	// new page class can be created with input of one of TelegramFactory::ReadYX, TelegramFactory::ReadYL
+			List<byte[]> arlbtyTemp = splitArray(dataMBus, (byte)';');	// new page class can be created with input of one of TelegramFactory::ReadYX, TelegramFactory::ReadYL
 
 			if (6 <= arlbtyTemp.Count)
 			{
@@ -1220,9 +1220,7 @@ namespace PageTypeDefinition
 							{
 								foreach ( Page p in currentSubListEntry.SubPages )
 								{
-									Page subPage = (Page)p;
-
-									pageResult = GetCell( subPage, row, column, layer, out errorMessage );
+									pageResult = GetCell( p, row, column, layer, out errorMessage );
 
 									if ( null != pageResult )
 									{
@@ -1237,9 +1235,7 @@ namespace PageTypeDefinition
 					{
 						foreach ( Page p in page.PageList )
 						{
-							Page subPage = (Page)p;
-
-							pageResult = GetCell( subPage, row, column, layer, out errorMessage );
+							pageResult = GetCell( p, row, column, layer, out errorMessage );
 
 							if ( null != pageResult )
 							{
@@ -1254,9 +1250,7 @@ namespace PageTypeDefinition
 						{
 							foreach ( Page p in page.LayerPage.PageList )
 							{
-								Page subPage = (Page)p;
-
-								pageResult = GetCell( subPage, row, column, layer, out errorMessage );
+								pageResult = GetCell( p, row, column, layer, out errorMessage );
 
 								if ( null != pageResult )
 								{
@@ -1562,15 +1556,15 @@ namespace PageTypeDefinition
 		private int HexString2Int(string strHex)
 		{
 			string strTemp = "";
-			char cPifi;
+			char cCharacter;
 
 			for (int i = 0; i < strHex.Length; i++)
 			{
-				cPifi = strHex[i];
+				cCharacter = strHex[i];
 
-				if (IsHexDigit(cPifi))
+				if (IsHexDigit(cCharacter))
 				{
-					strTemp += cPifi;
+					strTemp += cCharacter;
 				}
 			}
 
