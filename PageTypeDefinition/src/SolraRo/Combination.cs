@@ -28,9 +28,9 @@ namespace SolraRo
 			get { return m_FileName; }
 			set { m_FileName = value; }
 		}
-		private System.Collections.Generic.Dictionary<
-			SolraRo.Combination.EnumArticleCategory,
-			System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>> m_ArticleCategory = null;
+		private Dictionary<
+			EnumArticleCategory,
+			Dictionary<uint, Article>> m_ArticleCategory = null;
 
 		public bool IgnoreCombinationMatrix = false;
 		private event DelegateShowMessage ShowMessageEventHandler;
@@ -95,9 +95,9 @@ namespace SolraRo
 			{
 				if (null != m_ArticleCategory)
 				{
-					System.Collections.Generic.Dictionary<uint, Article> selectedArticleCategory = null;
+					Dictionary<uint, Article> selectedArticleCategory = null;
 					// If nr appears in several categories, the last one enumerated wins.
-					foreach (KeyValuePair<Combination.EnumArticleCategory, System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>> pair in m_ArticleCategory)
+					foreach (KeyValuePair<EnumArticleCategory, Dictionary<uint, Article>> pair in m_ArticleCategory)
 					{
 						if (pair.Value.ContainsKey(nr))
 						{
@@ -116,7 +116,6 @@ namespace SolraRo
 			}
 			catch (Exception error)
 			{
-				error.ToString();
 				LastErrorMessage = String.Format("Error - bool Combination::NoArticleInThatCategorySelected({1})\n{0}\n", error.ToString(), nr);
 				// Any failure reports "already selected" so the caller refuses the article.
 				result = false;
@@ -134,21 +133,21 @@ namespace SolraRo
 			bool result = (null != articles);
 			try
 			{
-				m_ArticleCategory = new System.Collections.Generic.Dictionary<Combination.EnumArticleCategory, 
-					System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>>();
+				m_ArticleCategory = new Dictionary<EnumArticleCategory, 
+					Dictionary<uint, Article>>();
 
 				// Every enum value gets an empty dictionary up front so the indexers below never
 				// miss a key.
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryUnknown, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryDevice, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryVariant, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryCard, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryCard1, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryCard2, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryMedium, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryExtra, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryCalibration, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
-				m_ArticleCategory.Add(SolraRo.Combination.EnumArticleCategory.CategoryVerification, new System.Collections.Generic.Dictionary<uint, PageTypeDefinition.Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryUnknown, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryDevice, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryVariant, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryCard, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryCard1, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryCard2, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryMedium, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryExtra, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryCalibration, new Dictionary<uint, Article>());
+				m_ArticleCategory.Add(EnumArticleCategory.CategoryVerification, new Dictionary<uint, Article>());
 
 				Debug.WriteLine("Sorting articles...");
 				foreach (Article article in articles)
@@ -215,7 +214,6 @@ namespace SolraRo
 			}
 			catch (Exception error)
 			{
-				error.ToString();
 				LastErrorMessage = String.Format("Error - bool Combination::SortArticles(...)\n{0}\n", error.ToString());
 				result = false;
 			}
@@ -311,7 +309,6 @@ namespace SolraRo
 			}
 			catch (Exception error)
 			{
-				error.ToString();
 				LastErrorMessage = String.Format("Error - bool Combination::CanAdd({1:d}, ...)\n{0}\n", error.ToString(), articleNr);
 				result = false;
 			}
@@ -378,7 +375,7 @@ namespace SolraRo
 								{
 									// parts2 must have one entry per header; fewer throws
 									// IndexOutOfRange and the load fails.
-									lineA.Value.Add(lineHeader, (uint)UInt32.Parse(parts2[columnNumber++]));
+									lineA.Value.Add(lineHeader, UInt32.Parse(parts2[columnNumber++]));
 								}
 								traceLine += String.Format("{0} [{1}] ", lineHeader, lineA.Value[lineHeader]);
 							}
@@ -474,7 +471,6 @@ namespace SolraRo
 			}
 			catch (Exception error)
 			{
-				error.ToString();
 				LastErrorMessage = String.Format("Error - bool Combination::Save({1:d})\n{0}\n", error.ToString(), fileName);
 				result = false;
 			}
