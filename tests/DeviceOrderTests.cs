@@ -27,6 +27,11 @@ namespace Tests
             Device_SAP order = NewOrder(out device);
             List<string> changed = new List<string>();
             order.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            int listChanges = 0;
+            order.EventArticleListChanged += (sender, e) => listChanges++;
+            List<string> log = new List<string>();
+            Device_SAP.LogEvent record = log.Add;
+            Device_SAP.MyLog += record;
 
             Assert.Same(device, order.Parameter);
             Assert.Equal(new uint[] { OrderData.Device, 2, 3, 5 }, order.ArticleNumbers);
@@ -63,6 +68,11 @@ namespace Tests
             Assert.Null(order.Parameter);
             Assert.Contains("Parameter", changed);
             Assert.Contains("ArticleDeviceSelected", changed);
+            Assert.True(0 < listChanges);
+            Device_SAP.MyLog -= record;
+            Device_SAP.Log("not recorded");
+            Assert.Contains(string.Format("RemoveArticle({0})", device.Name), log);
+            Assert.DoesNotContain("not recorded", log);
         }
 
         [Fact]
