@@ -349,7 +349,7 @@ namespace PageTypeDefinition
 
 		public list_pagetyp(byte[] dataMBus) : base(dataMBus)
 		{
-			List<byte[]> arrayList = splitArray(dataMBus, 0x3B);
+			List<byte[]> arrayList = splitArray(dataMBus, (byte)';');
 			// Field 8 is read below, which needs at least nine fields.
 			if (9 <= arrayList.Count)
 			{

@@ -91,9 +91,9 @@ namespace Support
         if (null != value)
         {
           FieldInfo field = value.GetType().GetField(value.ToString());
-          DescriptionAttribute figure = GetDescriptionAttribute(field);
+          DescriptionAttribute descriptionAttribute = GetDescriptionAttribute(field);
           // Falls back to the member name when no Description attribute is present.
-          description = null == figure ? value.ToString() : figure.Description;
+          description = null == descriptionAttribute ? value.ToString() : descriptionAttribute.Description;
         }
       }
       catch (Exception e)

@@ -24,14 +24,14 @@ namespace Support
       byte[] buffer = new byte[2048];
       Stream stream = null;
       int offset;
-      int lid;
+      int seconds;
       try
       {
         stream = new FileStream(location, FileMode.Open, FileAccess.Read);
         stream.Read(buffer, 0, 2048);
         offset = BitConverter.ToInt32(buffer, 60);
-        lid = BitConverter.ToInt32(buffer, offset + 8);
-        linker = linker.AddSeconds(lid).ToLocalTime();
+        seconds = BitConverter.ToInt32(buffer, offset + 8);
+        linker = linker.AddSeconds(seconds).ToLocalTime();
       }
       catch (Exception e)
       {

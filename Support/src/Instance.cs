@@ -42,7 +42,6 @@ namespace Support
     public static string GetTypeInformationAssembly(Type type)
     {
       AssemblyName assemblyName = Assembly.GetAssembly(type).GetName();
-      string codeBase = assemblyName.CodeBase.Replace("file:///", "").Replace("/", "\\");
       return string.Format("{0} {1}", assemblyName.Name, assemblyName.Version.ToString());
     }
 
