@@ -105,8 +105,8 @@ namespace PageTypeDefinition
 
 		#region Members
 		private uint m_ArticleNumber = 0;
-		private uint m_BoxedNumber = (uint)0;
-		private uint m_RepairNumber = (uint)0;
+		private uint m_BoxedNumber = 0;
+		private uint m_RepairNumber = 0;
 		private string m_ShortName = "";
 		private EnumArticleType m_Type = EnumArticleType.invalid;
 		private string m_LastErrorMessage = null;

@@ -197,7 +197,7 @@ namespace PageTypeDefinition
 					case 0x33:	// WARNING: working but totaly mixed up use! same identifier for fuardreference within different pages should be possible at list maybe for layered pages (for example modbus-groups or sothing)
 						// The same type byte 0x33 builds a layer page when isLayerPage is set and
 						// an index page otherwise.
-						p = isLayerPage ? (Page)(new layer_pagetyp(dataMBus)) : (Page)(new index_pagetyp(dataMBus));
+						p = isLayerPage ? new layer_pagetyp(dataMBus) : new index_pagetyp(dataMBus);
 						break;
 
 					case 0x34:	// 'counter'

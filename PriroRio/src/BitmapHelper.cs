@@ -80,7 +80,7 @@ namespace PriroRio
                     RectangleF rctDrawArea = new RectangleF(rctArea.Location.X + (rctArea.Size.Width / strStringList.Length) * stringCounter,
                                                             rctArea.Location.Y,
                                                             rctArea.Size.Width / strStringList.Length,
-                                                            (float)rctArea.Size.Height);
+                                                            rctArea.Size.Height);
 
                     EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
                                                                                   intEventGroup,
@@ -111,7 +111,7 @@ namespace PriroRio
                     RectangleF rctDrawArea = new RectangleF(rctArea.Location.X + (rctArea.Size.Width / strStringList.Length) * stringCounter,
                                                             rctArea.Location.Y,
                                                             rctArea.Size.Width / strStringList.Length,
-                                                            (float)rctArea.Size.Height);
+                                                            rctArea.Size.Height);
                     RectangleF rctDrawAreaLocal = new RectangleF(new PointF(0.0f, 0.0f), rctDrawArea.Size);
 
                     EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.INFO,
