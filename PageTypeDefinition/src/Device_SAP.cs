@@ -1035,33 +1035,31 @@ namespace PageTypeDefinition
                 if (MatrixInterface.GetMBusSecondaryCell(out row, out column))
                 {
                     List<Article.DevicePage> list = new List<Article.DevicePage>();
-                    List<Article.DevicePage> list1 = new List<Article.DevicePage>();
+                    List<Article.DevicePage> secondaryAddressPages = new List<Article.DevicePage>();
 
                     if (device.GetPageList(out list))
                     {
                         foreach (Article.DevicePage dp in list)
                         {
-                            Article.DevicePage dpg = dp;
-                            if (dpg.ReferencedPage.Row == row && dpg.ReferencedPage.Column == column)
+                            if (dp.ReferencedPage.Row == row && dp.ReferencedPage.Column == column)
                             {
-                                list1.Add(dpg);
+                                secondaryAddressPages.Add(dp);
                             }
                         }
-                        foreach (Article.DevicePage dp in list1)
+                        foreach (Article.DevicePage dp in secondaryAddressPages)
                         {
-                            Article.DevicePage dpg = dp;
-                            if (dpg.ReferencedPage is nummer_pagetyp && 0 == ((nummer_pagetyp)dpg.ReferencedPage).Value)
+                            if (dp.ReferencedPage is nummer_pagetyp && 0 == ((nummer_pagetyp)dp.ReferencedPage).Value)
                             {
                                 Log(string.Format("Set {0} ({1}/{2}) [Layer {3}] = {4}",
-                                                        dpg.ReferencedPage.Name, 
-                                                        dpg.ReferencedPage.Row, 
-                                                        dpg.ReferencedPage.Column, 
-                                                        dpg.ReferencedPage.Layer,
+                                                        dp.ReferencedPage.Name, 
+                                                        dp.ReferencedPage.Row, 
+                                                        dp.ReferencedPage.Column, 
+                                                        dp.ReferencedPage.Layer,
                                                         SN 
                                                         )
                                     );
 
-                                ((nummer_pagetyp)dpg.ReferencedPage).Value = (int)SN;
+                                ((nummer_pagetyp)dp.ReferencedPage).Value = (int)SN;
                                 result = true;
                             }
                         }

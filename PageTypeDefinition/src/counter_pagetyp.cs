@@ -156,7 +156,7 @@ namespace PageTypeDefinition
         /// <returns>True if parsing was succesfully</returns>
         public static bool TryParse(string value, out uint A, out uint B)
         {
-            bool bTRUE = false;
+            bool bSuccess = false;
             A = 0; B = 0;
             try
             {
@@ -191,13 +191,13 @@ namespace PageTypeDefinition
                 // ("1.05" gives B 5), and Format restores them through AfterPointDigits.
                 A = A % 10000000; // Max: 10 million and 10 thousand
                 B = B % 1000;     //   == 7 (+1) digits: 99,999 999.999 (one digit suppressed far from point)
-                bTRUE = true;
+                bSuccess = true;
             }
             catch (Exception)
             {
                 // ignore
             }
-            return bTRUE;
+            return bSuccess;
         }
 
 
