@@ -924,7 +924,7 @@ namespace SolraRoMatrixProvider {
                                         CultureInfo.InvariantCulture.NumberFormat);
 
             }catch(Exception e) {
-                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.ERROR,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR,
                                                                                 0,
                                                                                 e.ToString()));
             }
@@ -941,7 +941,7 @@ namespace SolraRoMatrixProvider {
             try {
                 intValue = (int)(new DataTable().Compute(this.replaceDefinitionWithValue(strValue), null));
             }catch(Exception e) {
-                Maintenance.EventManager.Instance.addEntry(Maintenance.EventDataProvider.getEventData(Maintenance.EventType.ERROR,
+                EventManager.Instance.addEntry(EventDataProvider.getEventData(EventType.ERROR,
                                                                                 0,
                                                                                 e.ToString()));
             }
